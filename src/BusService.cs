@@ -208,6 +208,8 @@ public class BusService : GameService {
 
     protected override void Frame() {
 
+        // Stopping under MIN_VELOCITY: CheckBusStateOnVelocity switches Parado/EnMovimiento.
+        Notifications<bool>.Invoke("MinVelocityReached", BusDriveTrain.velo < MIN_VELOCITY);
         if(Input.GetButtonDown("LeftTurnSignal")) {
             if(!signalsBlocked) {
                 LeftSignalControl();

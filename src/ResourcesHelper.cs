@@ -31,14 +31,14 @@ public static class ResourcesHelper
     }
 
     /// <summary>
-    /// Only the top level of the data folder is searched, and the first name that starts with the
-    /// file name wins, so "Enemy" may match "Enemy2.prefab".
+    /// The data folder and the folders below it are searched, and the first name that starts with
+    /// the file name wins, so "Enemy" may match "Enemy2.prefab".
     /// </summary>
     public static string FindPathRecource(string file)
     {
         string filename = Path.GetFileName(file);
 
-        string[] files = Directory.GetFiles(Application.dataPath, filename + "*");
+        string[] files = Directory.GetFiles(Application.dataPath, filename + "*", SearchOption.AllDirectories);
         string path = string.Empty;
 
         if (files.Length > 0)

@@ -203,7 +203,7 @@ public class RouteActivity : Activity
                 lp2 = busLineService.GetPoint(cspp);
                 p2 = lp2.transform;
 
-                if (lp2.State == BusPoint.BusPointState.Started || lp2.IsStop)
+                if (lp2.State == BusPoint.BusPointState.Initialized || lp2.IsStop)
                 {
                     newSqrDist = (p2.position - busTransform.position).sqrMagnitude;
                     if (newSqrDist < sqrDist)
@@ -229,7 +229,7 @@ public class RouteActivity : Activity
     {
         // A correct stop needs the bus halted at the expected stop, facing under 25 degrees off
         // it; any other stay event clears the flag.
-        if (busService.CurrentBusState == BusService.BusState.BusStopped
+        if (busService.CurrentBusState == BusService.BusState.Parado
         && point.LineNumber == busLineService.CurrentLine
         && point.PointNumber == nextStopID
         && Mathf.Abs(Vector3.Angle(busTransform.forward, point.transform.forward)) < 25f)

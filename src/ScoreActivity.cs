@@ -385,6 +385,6 @@ public class ScoreActivity : Activity {
     // Evaluar si se han cruzado los checkpoints o no
     void OnTotalCheckPointsCrossed(int nPoints, int nCrossed) {
         totalCheckpoints += nPoints;
-        totalCheckpointsCrossed = nCrossed;
+        totalCheckpointsCrossed += nCrossed;
     }
 }

@@ -27,7 +27,7 @@ public class VehicleCar : Vehicle
         waitTimeAfterCollision = 0;
         if (this.gameObject.tag != "Player")
         {
-            this.wheelFL = this.gameObject.transform.FindChild("modelRL");
+            this.wheelFL = this.gameObject.transform.FindChild("modelFL");
             this.wheelFR = this.gameObject.transform.FindChild("modelFR");
             this.wheelBL = this.gameObject.transform.FindChild("modelRL");
             this.wheelBR = this.gameObject.transform.FindChild("modelRR");

@@ -1,0 +1,7 @@
+/// <summary>
+/// What a behaviour task reports to its parent after a run.
+/// </summary>
+public enum RunResult {
+    Success,
+    Failure,
+}

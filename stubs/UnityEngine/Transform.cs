@@ -1,0 +1,129 @@
+// Stand-in for the Unity engine (UnityEngine): Transform — the hierarchy (parent, children, Find
+// by path, the old FindChild/GetChildCount) and real TRS math: world position, rotation and scale
+// computed from the local values through the parent chain, and settable.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform parentT;
+        internal readonly List<Transform> children = new List<Transform>();
+        public Vector3 localPosition = Vector3.zero;
+        public Quaternion localRotation = Quaternion.identity;
+        public Vector3 localScale = Vector3.one;
+
+        public Transform parent
+        {
+            get { return parentT; }
+            set
+            {
+                if (value == parentT) return;
+                Vector3 p = position, s = lossyScale;
+                Quaternion r = rotation;
+                PlayerLoop.ChangeActive(gameObject, () =>
+                {
+                    if (parentT != null) parentT.children.Remove(this);
+                    parentT = value;
+                    if (value != null) value.children.Add(this);
+                });
+                position = p;
+                rotation = r;
+                Vector3 ps = value == null ? Vector3.one : value.lossyScale;
+                localScale = new Vector3(s.x / ps.x, s.y / ps.y, s.z / ps.z);
+            }
+        }
+        public Transform root { get { return parentT == null ? this : parentT.root; } }
+        public int childCount { get { return children.Count; } }
+        public int GetChildCount() { return children.Count; }
+        public Transform GetChild(int index) { return children[index]; }
+        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.parent = null; }
+        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
+
+        // A child by name, or a path "a/b/c" below this transform.
+        public Transform Find(string name)
+        {
+            Transform t = this;
+            foreach (string part in name.Split('/'))
+            {
+                Transform next = null;
+                foreach (Transform c in t.children) if (c.name == part && !c.destroyed) { next = c; break; }
+                if (next == null) return null;
+                t = next;
+            }
+            return t;
+        }
+        public Transform FindChild(string name) { return Find(name); }
+
+        Vector3 ToParent(Vector3 p) { return localPosition + localRotation * Vector3.Scale(localScale, p); }
+        Vector3 FromParent(Vector3 p)
+        {
+            Vector3 q = Quaternion.Inverse(localRotation) * (p - localPosition);
+            return new Vector3(q.x / localScale.x, q.y / localScale.y, q.z / localScale.z);
+        }
+        public Vector3 TransformPoint(Vector3 p) { p = ToParent(p); return parentT == null ? p : parentT.TransformPoint(p); }
+        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+        public Vector3 InverseTransformPoint(Vector3 p) { return FromParent(parentT == null ? p : parentT.InverseTransformPoint(p)); }
+        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+
+        public Vector3 position
+        {
+            get { return parentT == null ? localPosition : parentT.TransformPoint(localPosition); }
+            set { localPosition = parentT == null ? value : parentT.InverseTransformPoint(value); }
+        }
+        public Quaternion rotation
+        {
+            get { return parentT == null ? localRotation : parentT.rotation * localRotation; }
+            set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
+        }
+        public Vector3 lossyScale { get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+
+        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+
+        public void Translate(Vector3 v) { Translate(v, Space.Self); }
+        public void Translate(Vector3 v, Space space) { position += space == Space.Self ? TransformDirection(v) : v; }
+        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
+        public void Translate(Vector3 v, Transform relativeTo) { position += relativeTo == null ? v : relativeTo.TransformDirection(v); }
+
+        public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
+        public void Rotate(Vector3 euler, Space space)
+        {
+            Quaternion q = Quaternion.Euler(euler);
+            if (space == Space.Self) localRotation = localRotation * q;
+            else rotation = q * rotation;
+        }
+        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
+        public void Rotate(float x, float y, float z, Space space) { Rotate(new Vector3(x, y, z), space); }
+        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
+        public void Rotate(Vector3 axis, float angle, Space space)
+        {
+            if (space == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
+            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        }
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+
+        // The old form: a world axis through this position, the angle in radians.
+        public void RotateAround(Vector3 axis, float angle) { rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * rotation; }
+
+        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
+        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            Vector3 d = worldPosition - position;
+            if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
+        }
+    }
+}
