@@ -16,10 +16,12 @@ public class DebugComponent : MonoBehaviour
         {
             if (service.ScreenDebugInfo.Length == 0)
                 continue;
-            string text = service.Name + "\n" + service.ScreenDebugInfo.ToString().TrimEnd();
-            float height = 20 * text.Split('\n').Length;
-            GUI.Label(new Rect(xOffset, y, 600, height), text);
-            y += height;
+            // One label per line: the service's name, then what it wrote.
+            foreach (string line in (service.Name + "\n" + service.ScreenDebugInfo).TrimEnd().Split('\n'))
+            {
+                GUI.Label(new Rect(xOffset, y, 600, 20), line.TrimEnd('\r'));
+                y += 20;
+            }
         }
     }
 }

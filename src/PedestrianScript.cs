@@ -160,11 +160,11 @@ public class PedestrianScript : MonoBehaviour {
 			ComputeDistance();
 
 			// Compute meters walked
-			metersWalked += (currentPos - initPosition).sqrMagnitude;
+			metersWalked += (currentPos - initPosition).magnitude;
 			// Both the step measurement and the next position start from this frame's position.
 			initPosition = currentPos;
 
-			if (metersWalked >= metersToWalk*metersToWalk) {
+			if (metersWalked >= metersToWalk) {
 				UpdateAction();
 			}
 

@@ -2,7 +2,8 @@ using System;
 
 /// <summary>
 /// A listener of Notifications with its priority. Lists sort with the higher priority first, and
-/// in the order the listeners were added within one priority.
+/// the latest added first within one priority (a score screen shown on "BusLineCompleted" by
+/// the simulator comes after the driving activity has reported the line's time).
 /// </summary>
 public class PriorityDelegate : IComparable<PriorityDelegate>
 {
@@ -10,9 +11,10 @@ public class PriorityDelegate : IComparable<PriorityDelegate>
     private long order;
 
     /// <summary>
-    /// Typed Delegate, so == compares target and method: a new delegate of the same method finds it.
+    /// The listener, typed dynamic so that Notifications' == compares target and method at run time
+    /// (as Unity's compiler did for a Delegate): a new delegate of the same method finds it.
     /// </summary>
-    public Delegate handler;
+    public dynamic handler;
     public int priority;
 
     public PriorityDelegate(Delegate handler, int priority)
@@ -25,6 +27,6 @@ public class PriorityDelegate : IComparable<PriorityDelegate>
     public int CompareTo(PriorityDelegate other)
     {
         int result = other.priority.CompareTo(priority);
-        return result != 0 ? result : order.CompareTo(other.order);
+        return result != 0 ? result : other.order.CompareTo(order);
     }
 }

@@ -18,11 +18,11 @@ public static class TestGame
     /// <summary>
     /// Starts the program; without a kept profile the save folder is emptied first.
     /// </summary>
-    public static Host Boot(bool keepProfile = false)
+    public static Host Boot(bool keepProfile = false, string scenes = "City")
     {
         if (!keepProfile && Directory.Exists(SaveFolder))
             Directory.Delete(SaveFolder, true);
-        return new Host(DataPath, ScenesFolder);
+        return new Host(DataPath, Path.Combine(ScenesFolder, scenes));
     }
 
     /// <summary>

@@ -10,15 +10,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, FlashPlayer = 15 }
-    public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown }
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, WindowsWebPlayer = 5, WindowsEditor = 7, LinuxPlayer = 13, FlashPlayer = 15 }
+    // The languages the game tells apart; any other is Unknown.
+    public enum SystemLanguage { English = 10, French = 14, German = 15, Polish = 27, Spanish = 34, Unknown = 40 }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Application
@@ -36,12 +35,8 @@ namespace UnityEngine
         }
         public static int loadedLevel { get; internal set; }
         public static string loadedLevelName { get; internal set; }
-        public static int levelCount { get { return scenes.Count; } }
         public static bool isLoadingLevel { get { return pendingName != null; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
 
         public static RuntimePlatform platform
         {
@@ -100,7 +95,6 @@ namespace UnityEngine
             PlayerLoop.ClearScene(true);
             loadedLevel = index;
             loadedLevelName = name;
-            Time.levelLoadTime = Time.time;
             PlayerLoop.BuildScene(name);
             op.progress = 1f;
             op.isDone = true;
@@ -135,11 +129,8 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-        internal static float levelLoadTime;
-        static double clock, realClock;
+        static double clock;
 
         // A due time counts as reached within a small tolerance for the float sums.
         internal static bool Reached(float due) { return time >= due - 1e-4f; }
@@ -149,12 +140,11 @@ namespace UnityEngine
             frameCount++;
             deltaTime = 0.02f * timeScale;
             time = (float)(clock += deltaTime);
-            realtimeSinceStartup = (float)(realClock += 0.02);
         }
         internal static void Reset()
         {
-            clock = realClock = 0;
-            deltaTime = time = realtimeSinceStartup = levelLoadTime = 0;
+            clock = 0;
+            deltaTime = time = 0;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
@@ -163,7 +153,7 @@ namespace UnityEngine
 
     public struct Resolution
     {
-        public int width, height, refreshRate;
+        public int width, height;
     }
 
     public static class Screen
@@ -171,31 +161,22 @@ namespace UnityEngine
         public static int width { get; private set; }
         public static int height { get; private set; }
         public static bool fullScreen { get; set; }
-        public static bool showCursor { get; set; }
-        public static bool lockCursor { get; set; }
-        public static float dpi { get { return 96f; } }
-        public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080, refreshRate = 60 }; } }
-        public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
+        public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080 }; } }
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-        internal static void Reset() { width = 1024; height = 768; fullScreen = false; showCursor = true; lockCursor = false; }
+        internal static void Reset() { width = 1024; height = 768; fullScreen = false; }
         static Screen() { Reset(); }
     }
 
     public static class QualitySettings
     {
         static int level = 2;
-        public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
         public static int GetQualityLevel() { return level; }
         public static void SetQualityLevel(int index) { level = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
     }
 
     public static class RenderSettings
     {
-        public static bool fog { get; set; }
         public static float fogDensity { get; set; } = 0.01f;
-        public static Color fogColor { get; set; } = Color.gray;
-        public static Color ambientLight { get; set; } = Color.gray;
     }
 
     public struct LayerMask
@@ -215,7 +196,6 @@ namespace UnityEngine
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static int touchCount { get; set; }
-        public static Vector3 mousePosition { get; set; }
 
         public static void SetButton(string name, bool isHeld)
         {
@@ -224,11 +204,9 @@ namespace UnityEngine
         }
         public static void SetAxis(string name, float value) { axes[name] = value; }
 
-        public static bool GetButton(string name) { return held.Contains(name); }
         public static bool GetButtonDown(string name) { return down.Contains(name); }
         public static bool GetButtonUp(string name) { return up.Contains(name); }
         public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
-        public static float GetAxisRaw(string name) { return GetAxis(name); }
 
         internal static void NextFrame()
         {
@@ -246,15 +224,9 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception e) { LogError(e.ToString()); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
     }
 }

@@ -12,13 +12,9 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
+    public enum CollisionFlags { None = 0, Below = 4 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
     public class Camera : Behaviour
     {
@@ -30,7 +26,6 @@ namespace UnityEngine
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
         public float far { get { return farClipPlane; } set { farClipPlane = value; } }
-        public float near { get { return nearClipPlane; } set { nearClipPlane = value; } }
         public Rect pixelRect
         {
             get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
@@ -38,7 +33,7 @@ namespace UnityEngine
         }
         public float pixelWidth { get { return pixelRect.width; } }
         public float pixelHeight { get { return pixelRect.height; } }
-        public float aspect { get { return pixelWidth / pixelHeight; } }
+        float aspect { get { return pixelWidth / pixelHeight; } }
 
         static IEnumerable<Camera> Live
         {
@@ -46,10 +41,9 @@ namespace UnityEngine
         }
         public static Camera main { get { return Live.FirstOrDefault(c => c.gameObject.tag == "MainCamera"); } }
         public static Camera mainCamera { get { return main; } }
-        public static Camera[] allCameras { get { return Live.ToArray(); } }
 
         // Camera space: x right, y up, z forward from the camera.
-        public Vector3 WorldToViewportPoint(Vector3 p)
+        Vector3 WorldToViewportPoint(Vector3 p)
         {
             Vector3 c = Quaternion.Inverse(transform.rotation) * (p - transform.position);
             if (orthographic)
@@ -57,51 +51,24 @@ namespace UnityEngine
             float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector3(c.x / (c.z * t * aspect) * 0.5f + 0.5f, c.y / (c.z * t) * 0.5f + 0.5f, c.z);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 v)
+        // Pixels from the bottom left of the screen; z is the distance in front of the camera.
+        public Vector3 WorldToScreenPoint(Vector3 p)
         {
-            float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * v.z;
-            Vector3 c = new Vector3((v.x - 0.5f) * 2f * h * aspect, (v.y - 0.5f) * 2f * h, v.z);
-            return transform.position + transform.rotation * c;
-        }
-        public Vector3 ViewportToScreenPoint(Vector3 v) { Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
-        public Vector3 ScreenToViewportPoint(Vector3 s) { Rect r = pixelRect; return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z); }
-        public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
-        public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
-        public Ray ScreenPointToRay(Vector3 s)
-        {
-            if (orthographic) return new Ray(ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane)), transform.forward);
-            return new Ray(transform.position, ScreenToWorldPoint(new Vector3(s.x, s.y, 1f)) - transform.position);
+            Vector3 v = WorldToViewportPoint(p);
+            Rect r = pixelRect;
+            return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
         }
     }
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity, centerOfMass;
-        public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
-        public bool useGravity = true, isKinematic;
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
-        }
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
-        public void MovePosition(Vector3 p) { position = p; }
-        public void MoveRotation(Quaternion r) { rotation = r; }
-        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
+        public Vector3 velocity, angularVelocity;
+        public float mass = 1f, maxAngularVelocity = 7f;
+        public bool isKinematic;
     }
 
     public class PhysicMaterial : Object
     {
-        public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
         public PhysicMaterial() { }
         public PhysicMaterial(string name) { this.name = name; }
     }
@@ -112,21 +79,14 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public PhysicMaterial sharedMaterial { get; set; }
         public PhysicMaterial material { get { return sharedMaterial; } set { sharedMaterial = value; } }
-        public Rigidbody attachedRigidbody
-        {
-            get { for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if (r != null) return r; } return null; }
-        }
     }
     public class BoxCollider : Collider { public Vector3 center, size = Vector3.one; }
     public class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; }
-    public class CapsuleCollider : Collider { public Vector3 center; public float radius = 0.5f, height = 2f; public int direction = 1; }
-    public class MeshCollider : Collider { public bool convex, smoothSphereCollisions; }
+    public class MeshCollider : Collider { }
 
     // Move moves the transform (no collisions); isGrounded is settable by tests, true by default.
     public class CharacterController : Collider
     {
-        public float radius = 0.5f, height = 2f, slopeLimit = 45f, stepOffset = 0.3f;
-        public Vector3 center;
         public bool isGrounded { get; set; } = true;
         public Vector3 velocity { get; private set; }
         public CollisionFlags Move(Vector3 motion)
@@ -135,7 +95,6 @@ namespace UnityEngine
             velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
             return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
-        public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return isGrounded; }
     }
 
     public struct ContactPoint
@@ -158,7 +117,6 @@ namespace UnityEngine
         public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
         public Transform transform { get { return collider != null ? collider.transform : null; } }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public class Shader : Object
@@ -169,26 +127,18 @@ namespace UnityEngine
     public class Material : Object
     {
         Dictionary<string, object> props = new Dictionary<string, object>();
-        public Shader shader { get; set; }
-        public int renderQueue { get; set; }
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             props = new Dictionary<string, object>(source.props);
         }
         object Get(string p, object otherwise) { object v; return props.TryGetValue(p, out v) ? v : otherwise; }
-        public bool HasProperty(string p) { return props.ContainsKey(p); }
         public void SetFloat(string p, float v) { props[p] = v; }
         public float GetFloat(string p) { return (float)Get(p, 0f); }
-        public void SetColor(string p, Color v) { props[p] = v; }
-        public Color GetColor(string p) { return (Color)Get(p, Color.white); }
-        public void SetTexture(string p, Texture v) { props[p] = v; }
-        public Texture GetTexture(string p) { return (Texture)Get(p, null); }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Color color { get { return (Color)Get("_Color", Color.white); } set { props["_Color"] = value; } }
+        public Texture mainTexture { get { return (Texture)Get("_MainTex", null); } set { props["_MainTex"] = value; } }
     }
 
     // Renderers share their materials until `material(s)` is read, which makes own copies, as in
@@ -199,8 +149,6 @@ namespace UnityEngine
         [NonSerialized] bool own;
         public bool enabled { get; set; } = true;
         public bool isVisible { get; set; } = true;
-        public bool castShadows { get; set; } = true;
-        public bool receiveShadows { get; set; } = true;
 
         void Own()
         {
@@ -229,22 +177,15 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         Color[] pixels;
-        public TextureFormat format { get; private set; }
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
-            this.format = format;
         }
         Color[] Pixels { get { if (pixels == null || pixels.Length != width * height) pixels = new Color[width * height]; return pixels; } }
         public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = c; }
-        public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
-        public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
 
         // Reads the screen, which nothing draws on: opaque black.
         public void ReadPixels(Rect source, int destX, int destY)
@@ -255,8 +196,6 @@ namespace UnityEngine
 
         public byte[] EncodeToPNG()
         {
-            bool alpha = format != TextureFormat.RGB24;
-            int bpp = alpha ? 4 : 3;
             MemoryStream raw = new MemoryStream();
             for (int row = height - 1; row >= 0; row--)
             {
@@ -264,8 +203,7 @@ namespace UnityEngine
                 for (int x = 0; x < width; x++)
                 {
                     Color c = Pixels[row * width + x];
-                    raw.WriteByte(Byte(c.r)); raw.WriteByte(Byte(c.g)); raw.WriteByte(Byte(c.b));
-                    if (alpha) raw.WriteByte(Byte(c.a));
+                    raw.WriteByte(Byte(c.r)); raw.WriteByte(Byte(c.g)); raw.WriteByte(Byte(c.b)); raw.WriteByte(Byte(c.a));
                 }
             }
             byte[] data = raw.ToArray();
@@ -277,7 +215,7 @@ namespace UnityEngine
             png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
             MemoryStream ihdr = new MemoryStream();
             WriteInt(ihdr, (uint)width); WriteInt(ihdr, (uint)height);
-            ihdr.Write(new byte[] { 8, (byte)(alpha ? 6 : 2), 0, 0, 0 }, 0, 5);
+            ihdr.Write(new byte[] { 8, 6, 0, 0, 0 }, 0, 5); // 8-bit RGBA
             Chunk(png, "IHDR", ihdr.ToArray());
             Chunk(png, "IDAT", z.ToArray());
             Chunk(png, "IEND", new byte[0]);
@@ -307,43 +245,27 @@ namespace UnityEngine
     }
 
     public class Font : Object { }
-    public class AudioClip : Object { public float length { get; set; } }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
+    public class AudioListener : Behaviour { }
 
     public class ParticleSystem : Component
     {
         public bool enableEmission { get; set; } = true;
         public Color startColor { get; set; } = Color.white;
-        public float emissionRate { get; set; } = 10f;
-        public bool playOnAwake { get; set; } = true;
-        public bool loop { get; set; } = true;
         public bool isPlaying { get; private set; }
-        public int particleCount { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public void Clear() { particleCount = 0; }
-        public void Emit(int count) { particleCount += count; }
     }
 
     public sealed class AnimationState
@@ -356,8 +278,6 @@ namespace UnityEngine
         public float length { get; set; } = 1f;
         public int layer { get; set; }
         public WrapMode wrapMode { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
-        public float normalizedTime { get { return time / length; } set { time = value * length; } }
     }
 
     // The clips of an Animation are given by name in its `clips` field (in a prefab:
@@ -366,7 +286,6 @@ namespace UnityEngine
     public class Animation : Behaviour, IEnumerable
     {
         public string[] clips = new string[0];
-        public bool playAutomatically = true;
         WrapMode wrap;
         [NonSerialized] List<AnimationState> states;
 
@@ -386,25 +305,22 @@ namespace UnityEngine
         }
         public AnimationState this[string name] { get { return States.FirstOrDefault(s => s.name == name); } }
         public IEnumerator GetEnumerator() { return States.ToArray().GetEnumerator(); }
-        public int GetClipCount() { return States.Count; }
         public WrapMode wrapMode { get { return wrap; } set { wrap = value; foreach (AnimationState s in States) s.wrapMode = value; } }
         public bool isPlaying { get { return States.Any(s => s.enabled); } }
         public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
-        public bool Play() { return States.Count > 0 && Play(States[0].name); }
-        public bool Play(PlayMode mode) { return Play(); }
-        public bool Play(string name, PlayMode mode = PlayMode.StopSameLayer)
+        public bool Play(string name)
         {
             AnimationState s = this[name];
             if (s == null) return false;
             foreach (AnimationState o in States)
-                if (o != s && (mode == PlayMode.StopAll || o.layer == s.layer)) { o.enabled = false; o.weight = 0; }
+                if (o != s) { o.enabled = false; o.weight = 0; }
             s.enabled = true;
             s.weight = 1f;
             s.time = 0;
             return true;
         }
-        public void CrossFade(string name, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(name, mode); }
+        public void CrossFade(string name, float fadeLength = 0.3f) { Play(name); }
         public void Blend(string name, float targetWeight = 1f, float fadeLength = 0.3f)
         {
             AnimationState s = this[name];
@@ -414,8 +330,8 @@ namespace UnityEngine
         }
         public void Stop() { foreach (AnimationState s in States) { s.enabled = false; s.time = 0; } }
         public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0; } }
-        public void Rewind() { foreach (AnimationState s in States) s.time = 0; }
-        public void Sample() { }
         public void SyncLayer(int layer) { }
+        public void Sample() { }
+        public void Rewind() { foreach (AnimationState s in States) s.time = 0; }
     }
 }

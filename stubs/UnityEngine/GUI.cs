@@ -5,13 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, DragUpdated = 9, DragPerform = 10, Ignore = 11, Used = 12, DragExited = 15 }
+    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, DragPerform = 10, Ignore = 11, DragExited = 15 }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public class GUIStyleState
     {
         public Color textColor { get; set; } = Color.black;
-        public Texture2D background { get; set; }
     }
 
     public class GUIStyle
@@ -29,8 +28,6 @@ namespace UnityEngine
         public static readonly List<string> Drawn = new List<string>();
         public static Color color { get; set; } = Color.white;
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
-        public static bool enabled { get; set; } = true;
-        public static int depth { get; set; }
 
         public static void Label(Rect position, string text) { Drawn.Add(text); }
         public static void Label(Rect position, string text, GUIStyle style) { Drawn.Add(text); }
@@ -43,8 +40,6 @@ namespace UnityEngine
             Drawn.Clear();
             color = Color.white;
             matrix = Matrix4x4.identity;
-            enabled = true;
-            depth = 0;
         }
     }
 

@@ -38,7 +38,6 @@ namespace UnityEngine
             if (t > 0) PlayerLoop.DestroyLater(obj, Time.time + t);
             else PlayerLoop.pendingDestroy.Add(obj);
         }
-        public static void DestroyImmediate(Object obj) { if (obj != null) PlayerLoop.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -68,7 +67,6 @@ namespace UnityEngine
             GameObject copy = Cloner.Clone(go, position, rotation);
             return original is Component ? (Object)copy.components[go.components.IndexOf((Component)original)] : copy;
         }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
         // Components (and GameObjects) of active scene objects, as an array of the asked type.
         public static Object[] FindObjectsOfType(Type type)
@@ -90,6 +88,7 @@ namespace UnityEngine
             Object[] all = FindObjectsOfType(type);
             return all.Length > 0 ? all[0] : null;
         }
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
     }
 
     // Instantiate: copies a hierarchy, its components and their field values; references that
@@ -191,10 +190,6 @@ namespace UnityEngine
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum Space { World, Self }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane }
 }

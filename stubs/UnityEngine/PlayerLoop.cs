@@ -26,7 +26,6 @@ namespace UnityEngine
                     PlayerLoop.Call(mb, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy; } }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -75,11 +74,7 @@ namespace UnityEngine
         [NonSerialized] internal bool awoken, started;
         [NonSerialized] internal List<Coroutine> routines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; }
-        public static void print(object message) { Debug.Log(message); }
-
         public Coroutine StartCoroutine(IEnumerator routine) { return Begin(routine, null); }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return Begin(routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
@@ -93,7 +88,7 @@ namespace UnityEngine
         {
             if (!gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
             Coroutine c = new Coroutine { methodName = methodName };
@@ -105,26 +100,17 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName) { Stop(c => c.methodName == methodName); }
         public void StopCoroutine(IEnumerator routine) { Stop(c => c.stack.Contains(routine)); }
-        public void StopCoroutine(Coroutine routine) { Stop(c => c == routine); }
-        public void StopAllCoroutines() { Stop(c => true); }
         void Stop(Func<Coroutine, bool> which)
         {
             foreach (Coroutine c in routines.Where(which).ToList()) { c.done = true; routines.Remove(c); }
         }
 
-        public void Invoke(string methodName, float time) { PlayerLoop.invokes.Add(new PlayerLoop.Invocation { target = this, method = methodName, due = Time.time + time, repeat = -1 }); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            PlayerLoop.invokes.Add(new PlayerLoop.Invocation { target = this, method = methodName, due = Time.time + time, repeat = repeatRate });
-        }
-        public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(i => i.target == this); }
-        public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => i.target == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return PlayerLoop.invokes.Any(i => i.target == this && i.method == methodName); }
+        public void Invoke(string methodName, float time) { PlayerLoop.invokes.Add(new PlayerLoop.Invocation { target = this, method = methodName, due = Time.time + time }); }
     }
 
     static class PlayerLoop
     {
-        internal class Invocation { public MonoBehaviour target; public string method; public float due, repeat; }
+        internal class Invocation { public MonoBehaviour target; public string method; public float due; }
 
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
@@ -297,7 +283,7 @@ namespace UnityEngine
             foreach (Invocation inv in invokes.ToArray())
             {
                 if (!Time.Reached(inv.due) || !invokes.Contains(inv)) continue;
-                if (inv.repeat > 0) inv.due += inv.repeat; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 if (!inv.target.destroyed) Call(inv.target, inv.method);
             }
             foreach (MonoBehaviour mb in behaviours.ToArray())

@@ -24,6 +24,9 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
+        public TextAsset() { }
+        // As the engine's later versions have it: tests make behaviour-tree texts with it.
+        public TextAsset(string text) { bytes = System.Text.Encoding.UTF8.GetBytes(text); }
         public byte[] bytes { get; internal set; }
         public string text { get { return new StreamReader(new MemoryStream(bytes), true).ReadToEnd(); } }
     }
@@ -32,6 +35,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+        static readonly Dictionary<string, GameObject> templates = new Dictionary<string, GameObject>();
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
@@ -59,7 +63,8 @@ namespace UnityEngine
             Object o;
             if (ext == ".prefab")
             {
-                GameObject go = PrefabLoader.Load(file, false);
+                GameObject go;
+                if (!templates.TryGetValue(file, out go) || go == null) templates[file] = go = PrefabLoader.Load(file, false);
                 o = typeof(Component).IsAssignableFrom(type) ? (Object)go.GetComponent(type) : go;
             }
             else if (ext == ".txt" || ext == ".xml" || ext == ".bytes") o = new TextAsset { bytes = File.ReadAllBytes(file) };
@@ -88,7 +93,7 @@ namespace UnityEngine
                 case ".mat": return typeof(Material);
                 case ".physicmaterial": return typeof(PhysicMaterial);
                 case ".jpg": case ".jpeg": case ".tga": case ".psd": case ".tif": return typeof(Texture2D);
-                default: return typeof(TextAsset);
+                default: return typeof(Object);
             }
         }
 
@@ -96,21 +101,29 @@ namespace UnityEngine
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
 
-        internal static void Reset() { cache.Clear(); }
+        internal static void Reset() { cache.Clear(); templates.Clear(); }
 
         // A type by name (full or simple) from every loaded assembly, UnityEngine's too.
         internal static Type FindType(string name)
         {
             Type t;
             if (types.TryGetValue(name, out t)) return t;
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            for (int pass = 0; pass < 2 && t == null; pass++)
             {
-                Type[] all;
-                try { all = a.GetTypes(); } catch (ReflectionTypeLoadException e) { all = e.Types.Where(x => x != null).ToArray(); }
-                t = all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x));
-                if (t != null) break;
+                Assembly[] loaded = AppDomain.CurrentDomain.GetAssemblies();
+                if (pass == 1) // an assembly not loaded yet: those the loaded ones refer to
+                    foreach (AssemblyName n in loaded.SelectMany(a => a.GetReferencedAssemblies()).ToList())
+                        try { Assembly.Load(n); } catch (IOException) { }
+                t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
+                    .Where(x => typeof(Component).IsAssignableFrom(x)).FirstOrDefault(x => x.FullName == name || x.Name == name);
             }
-            return types[name] = t;
+            if (t != null) types[name] = t;
+            return t;
+        }
+
+        static Type[] Types(Assembly a)
+        {
+            try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); }
         }
     }
 
@@ -158,13 +171,7 @@ namespace UnityEngine
                     string typeName = c.GetAttribute("type");
                     Type type = Resources.FindType(typeName);
                     if (type == null) { Debug.LogError("Prefab: no component type '" + typeName + "'"); continue; }
-                    Component comp = go.GetComponent(type);
-                    if (comp == null || comp.GetType() != type)
-                    {
-                        comp = (Component)Activator.CreateInstance(type, true);
-                        comp.gameObject = go;
-                        go.components.Add(comp);
-                    }
+                    Component comp = type == typeof(Transform) ? t : go.Attach(type, false);
                     pending.Add(new KeyValuePair<XmlElement, Component>(c, comp));
                 }
             }
@@ -212,7 +219,6 @@ namespace UnityEngine
             float[] n;
             if (type == typeof(Vector2)) { n = Numbers(text); return new Vector2(n[0], n[1]); }
             if (type == typeof(Vector3)) { n = Numbers(text); return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0); }
-            if (type == typeof(Vector4)) { n = Numbers(text); return new Vector4(n[0], n[1], n[2], n[3]); }
             if (type == typeof(Quaternion)) { n = Numbers(text); return n.Length == 4 ? new Quaternion(n[0], n[1], n[2], n[3]) : Quaternion.Euler(n[0], n[1], n[2]); }
             if (type == typeof(Color)) { n = Numbers(text); return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1f); }
             if (type == typeof(Rect)) { n = Numbers(text); return new Rect(n[0], n[1], n[2], n[3]); }

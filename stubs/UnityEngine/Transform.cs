@@ -11,7 +11,9 @@ namespace UnityEngine
         internal Transform parentT;
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition = Vector3.zero;
-        public Quaternion localRotation = Quaternion.identity;
+        Quaternion rot = Quaternion.identity;
+        // Kept normalized, as the engine does, so that products do not drift.
+        public Quaternion localRotation { get { return rot; } set { rot = Quaternion.Normalized(value); } }
         public Vector3 localScale = Vector3.one;
 
         public Transform parent
@@ -39,8 +41,6 @@ namespace UnityEngine
         public int GetChildCount() { return children.Count; }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.parent = null; }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
         // A child by name, or a path "a/b/c" below this transform.
         public Transform Find(string name)
@@ -63,11 +63,8 @@ namespace UnityEngine
             Vector3 q = Quaternion.Inverse(localRotation) * (p - localPosition);
             return new Vector3(q.x / localScale.x, q.y / localScale.y, q.z / localScale.z);
         }
-        public Vector3 TransformPoint(Vector3 p) { p = ToParent(p); return parentT == null ? p : parentT.TransformPoint(p); }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformPoint(Vector3 p) { return FromParent(parentT == null ? p : parentT.InverseTransformPoint(p)); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+        Vector3 TransformPoint(Vector3 p) { p = ToParent(p); return parentT == null ? p : parentT.TransformPoint(p); }
+        Vector3 InverseTransformPoint(Vector3 p) { return FromParent(parentT == null ? p : parentT.InverseTransformPoint(p)); }
 
         public Vector3 position
         {
@@ -79,46 +76,19 @@ namespace UnityEngine
             get { return parentT == null ? localRotation : parentT.rotation * localRotation; }
             set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
         }
-        public Vector3 lossyScale { get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); } }
+        Vector3 lossyScale { get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
 
-        public void Translate(Vector3 v) { Translate(v, Space.Self); }
-        public void Translate(Vector3 v, Space space) { position += space == Space.Self ? TransformDirection(v) : v; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Translate(Vector3 v, Transform relativeTo) { position += relativeTo == null ? v : relativeTo.TransformDirection(v); }
-
-        public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
-        public void Rotate(Vector3 euler, Space space)
-        {
-            Quaternion q = Quaternion.Euler(euler);
-            if (space == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(float x, float y, float z, Space space) { Rotate(new Vector3(x, y, z), space); }
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-        public void Rotate(Vector3 axis, float angle, Space space)
-        {
-            if (space == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
+        // Euler angles about the object's own axes.
+        public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
 
         // The old form: a world axis through this position, the angle in radians.
         public void RotateAround(Vector3 axis, float angle) { rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * rotation; }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
