@@ -9,13 +9,6 @@ using Xunit;
 
 public class CityTests
 {
-    static Host City()
-    {
-        Host host = TestGame.Boot();
-        host.Run("wait 1", "click PlayButton", "wait 1", "click Mission_00", "click NextButton", "wait 1");
-        return host;
-    }
-
     static GameObject Bus { get { return GameObject.FindWithTag("Player"); } }
     static Collider BusCollider { get { return Bus.transform.FindChild("Collider").collider; } }
     static BusService.BusState BusState { get { return Game.GetService<BusService>().CurrentBusState; } }
@@ -65,7 +58,7 @@ public class CityTests
     [Fact]
     public void LineStartPlacesTheBusOnTheSpawnPointAndLightsTheStops()
     {
-        Host host = City();
+        Host host = TestGame.City();
         Assert.NotNull(Game.GetService<PedestrianPathService>());
         Transform bus = Bus.transform;
         Assert.Equal(new Vector3(1, 0, -10), bus.position);
@@ -86,7 +79,7 @@ public class CityTests
     [Fact]
     public void RouteCrossesTheSectionsAndStopsAtTheStops()
     {
-        Host host = City();
+        Host host = TestGame.City();
         Vector3 target = Vector3.zero;
         Callback<Vector3, Transform> arrow = (p, bus) => target = p;
         Notifications<Vector3, Transform>.AddListener("OnUpdateDirection", arrow);
@@ -136,7 +129,7 @@ public class CityTests
     [Fact]
     public void PassengersBoardRideToTheirStopAndGetOff()
     {
-        Host host = City();
+        Host host = TestGame.City();
         PassengerScript[] riders = Riders("PS0_");
         Assert.InRange(riders.Length, 1, 4);
         Vector3 access = GameObject.Find("Stop0/Access").transform.position;
@@ -198,7 +191,7 @@ public class CityTests
     [Fact]
     public void ScoreRulesGiveTheStarsThatTheScreenAndProfileKeep()
     {
-        Host host = City();
+        Host host = TestGame.City();
         int score = -1;
         Callback<int, int, float> final = (points, stars, time) => score = points;
         Notifications<int, int, float>.AddListener("FinalScoreCalculated", final);

@@ -8,13 +8,6 @@ using Xunit;
 
 public class DrivingTests
 {
-    static Host City()
-    {
-        Host host = TestGame.Boot();
-        host.Run("wait 1", "click PlayButton", "wait 1", "click Mission_00", "click NextButton", "wait 1");
-        return host;
-    }
-
     static GameObject Bus { get { return GameObject.FindWithTag("Player"); } }
     static Camera CameraOf(string name) { return GameObject.Find(name).camera; }
 
@@ -77,7 +70,7 @@ public class DrivingTests
     [Fact]
     public void DrivingMonitorReportsTimeRouteSpeedBrakesAndBadTurns()
     {
-        Host host = City();
+        Host host = TestGame.City();
         using (Reports reports = new Reports())
         {
             host.Run("wait 60");
@@ -118,7 +111,7 @@ public class DrivingTests
     [Fact]
     public void HudShowsSpeedTimerBrakeBarCheckpointsWarningsAndMirrors()
     {
-        Host host = City();
+        Host host = TestGame.City();
         Speed(10);
         Assert.Contains("gui: 036 km/h\ngui: Time\ngui: 00:02", host.Run("wait 2", "screen"));
         Speed(5);
@@ -159,7 +152,7 @@ public class DrivingTests
     [Fact]
     public void BusControlsLightTheSignalsSwitchAndMoveTheCamerasAndScoreCollisions()
     {
-        Host host = City();
+        Host host = TestGame.City();
         BlinkLights lights = Bus.GetComponent<BlinkLights>();
         Camera left = CameraOf("LeftRearviewCamera"), right = CameraOf("RightRearviewCamera");
         host.Run("press LeftTurnSignal", "wait 0.3");
@@ -215,7 +208,7 @@ public class DrivingTests
     [Fact]
     public void InGameMenuPausesResumesAndLeavesTheLine()
     {
-        Host host = City();
+        Host host = TestGame.City();
         string screen = host.Run("press Escape", "wait 0.02", "screen");
         Assert.Equal(0f, Time.timeScale);
         Assert.Contains("label Label: Continue", screen);

@@ -26,6 +26,16 @@ public static class TestGame
     }
 
     /// <summary>
+    /// Starts the program and goes to the city with line 0, as a player does from the main menu.
+    /// </summary>
+    public static Host City(string scenes = "City")
+    {
+        Host host = Boot(scenes: scenes);
+        host.Run("wait 1", "click PlayButton", "wait 1", "click Mission_00", "click NextButton", "wait 1");
+        return host;
+    }
+
+    /// <summary>
     /// Runs the commands one after another and gives back all they printed, one line each.
     /// </summary>
     public static string Run(this Host host, params string[] commands)

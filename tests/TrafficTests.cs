@@ -8,8 +8,7 @@ public class TrafficTests
     // Boots into the city on line 0 (traffic share 0.25), as a player starts it.
     public static Host GoToCity()
     {
-        Host host = TestGame.Boot(scenes: "Traffic");
-        host.Run("wait 1", "click PlayButton", "wait 1", "click Mission_00", "click NextButton", "wait 1");
+        Host host = TestGame.City("Traffic");
         Assert.Equal("Manhattan", Application.loadedLevelName);
         return host;
     }
