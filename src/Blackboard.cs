@@ -30,8 +30,6 @@ public class Blackboard
             return default(T);
         if (value is T)
             return (T)value;
-        if (typeof(T).IsEnum)
-            return (T)Enum.Parse(typeof(T), value.ToString());
         return (T)Convert.ChangeType(value, typeof(T));
     }
 }
