@@ -1,6 +1,6 @@
 // City jobs of issue 8 (line start, route, passengers, score), reached from the start program on
-// tests/Scenes/City/Manhattan.xml. The tests play the physics engine's part: trigger messages and
-// the bus's speed through its rigidbody.
+// tests/Scenes/City/Manhattan.xml, driven by typed commands, or by placing the bus and sending the
+// physics engine's trigger messages where a rule is checked.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -126,6 +126,45 @@ public class CityTests
         Assert.True(Shows(host, "label Title: Line completed"));
     }
 
+    // Full throttle for 4 s (to 8 m/s), a coast, then full brake to a halt.
+    static void Drive(Host host, string coastSeconds)
+    {
+        host.Run("axis Throttle 1", "wait 4", "axis Throttle 0", "wait " + coastSeconds, "axis Brake 1", "wait 1.4", "axis Brake 0");
+    }
+
+    static void OpenAndCloseTheDoors(Host host)
+    {
+        host.Run("press OpenCloseDoors");
+        WaitFor(host, () => BusState == BusService.BusState.PuertasAbiertas);
+        host.Run("press OpenCloseDoors");
+    }
+
+    [Fact]
+    public void TypedCommandsAloneDriveTheLineThroughItsStopsToTheScoreScreen()
+    {
+        Host host = TestGame.City();
+        // Straightened from the spawn point's 5 degrees as it starts, the bus halts over Stop0.
+        host.Run("axis Throttle 1", "axis Horizontal -0.5", "wait 0.32", "axis Horizontal 0", "wait 3.66", "axis Throttle 0", "wait 0.98");
+        Assert.Contains("slider BarraFrenado: 1", host.Run("axis Brake 1", "screen"));
+        host.Run("wait 1.4", "axis Brake 0");
+        PassengerScript[] riders = Riders("PS0_");
+        OpenAndCloseTheDoors(host);
+        Assert.All(riders, r => Assert.Equal(PassengerScript.StatePassenger.Travelling, r.State));
+        Assert.True(Shows(host, "label Label: 0/2"));
+
+        Drive(host, "12.2");
+        Assert.Equal(BusPoint.BusPointState.Leaved, Point("Stop0").State);
+        Assert.True(Shows(host, "label Label: 2/2"));
+        OpenAndCloseTheDoors(host);
+        Assert.All(riders, r => Assert.True(r.Destination == 1 ? r == null : r.State == PassengerScript.StatePassenger.Travelling));
+
+        Drive(host, "7.25");
+        Assert.False(Shows(host, "label Title: Line completed"));
+        OpenAndCloseTheDoors(host);
+        Assert.True(Shows(host, "label Title: Line completed"));
+        Assert.True(Shows(host, "label ScoreText: Three stars. Perfect driving!"));
+    }
+
     [Fact]
     public void PassengersBoardRideToTheirStopAndGetOff()
     {
@@ -200,11 +239,8 @@ public class CityTests
         foreach (string point in new[] { "Stop0", "Point1", "Point2", "Stop1", "Point4", "Stop2" })
         {
             DriveTo(host, point);
-            if (!Point(point).IsStop)
-                continue;
-            foreach (Transform part in Point(point).transform)
-                part.SendMessage("OnTriggerEnter", BusCollider, SendMessageOptions.DontRequireReceiver);
-            ServeStop(host, point);
+            if (Point(point).IsStop)
+                ServeStop(host, point);
         }
         // 500 for the time, 3 stops x 100 for two perimeter colliders each, 300 for all the
         // checkpoints of both sections, -50 x 3 for a knock at 72 km/h.
@@ -216,8 +252,8 @@ public class CityTests
         Assert.Equal(2, profile.GetMission(0).stars);
         Assert.False(profile.GetMission(1).locked);
 
-        // Again, slowly and past no checkpoint: 300 for the time only, and the profile keeps the
-        // best run.
+        // Again, slowly and past no checkpoint: 300 for the time and 3 x 100 at the stops only,
+        // and the profile keeps the best run.
         host.Run("click MenuButton", "wait 2", "click PlayButton", "wait 1", "click Mission_00", "click NextButton", "wait 1");
         foreach (string stop in new[] { "Stop0", "Stop1", "Stop2" })
         {
@@ -226,8 +262,8 @@ public class CityTests
             host.Run(stop == "Stop0" ? "wait 95" : "wait 0.1");
         }
         Notifications<int, int, float>.RemoveListener("FinalScoreCalculated", final);
-        Assert.Equal(300, score);
-        Assert.True(Shows(host, "label ScoreText: No stars. Try the line again!"));
+        Assert.Equal(600, score);
+        Assert.True(Shows(host, "label ScoreText: One star. You can do better."));
         Assert.Equal(950, profile.GetMission(0).score);
         Assert.Equal(2, profile.GetMission(0).stars);
         host.Run("click MenuButton", "wait 2", "click PlayButton", "wait 1");

@@ -26,17 +26,16 @@ public class ComponentTests
     [Fact]
     public void PhotoCaptureReadsTheScreenAfterRenderAndSavesItAsPng()
     {
-        string data = Path.Combine(Path.GetTempPath(), "t5-photo-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Path.Combine(data, "Resources", "Minimap"));
+        string file = Path.Combine(TestGame.DataPath, "Resources/Minimap/minimap.png");
+        byte[] blank = File.ReadAllBytes(file);
         try
         {
-            Empty(data);
+            Empty(TestGame.DataPath);
             GameObject cam = new GameObject("MinimapCamera");
             cam.AddComponent<Camera>();
             PhotoCapture photo = cam.AddComponent<PhotoCapture>();
             Texture2D texture = new Texture2D(Screen.width, Screen.height);
             photo.SetTexture(texture);
-            string file = Path.Combine(data, "Resources/Minimap/minimap.png");
             photo.SaveTextureToFile();
             Assert.Equal(0, FirstPixel(File.ReadAllBytes(file))[3]);
             EngineHost.Step();
@@ -51,7 +50,7 @@ public class ComponentTests
         }
         finally
         {
-            Directory.Delete(data, true);
+            File.WriteAllBytes(file, blank);
         }
     }
 

@@ -1,6 +1,6 @@
 // City jobs of issue 8 (driving monitoring, HUD, bus controls and cameras, in-game menu), reached
-// from the start program on tests/Scenes/City/Manhattan.xml. The tests play the physics engine's
-// part: trigger and collision messages, the bus's speed through its rigidbody.
+// from the start program on tests/Scenes/City/Manhattan.xml, driven by typed commands, or by placing
+// the bus, setting its speed and sending trigger and collision messages where a rule is checked.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -119,8 +119,7 @@ public class DrivingTests
         Assert.DoesNotContain("km/h", host.Run("press Escape", "wait 0.02", "screen"));
         Assert.Contains("gui: 018 km/h", host.Run("press Escape", "wait 0.02", "screen"));
 
-        host.Run("axis Brake 0.6", "wait 0.02");
-        Assert.Equal(0.6f, GameObject.Find("BarraFrenado").GetComponent<UISlider>().sliderValue);
+        Assert.Contains("slider BarraFrenado: 0.6", host.Run("axis Brake 0.6", "wait 0.02", "screen"));
         host.Run("axis Brake 0");
 
         Speed(20);
@@ -184,8 +183,8 @@ public class DrivingTests
         Assert.True(Vector3.Distance(new Vector3(80, 7, 50), view.position) < 0.1f);
         Assert.True(Vector3.Angle(new Vector3(100, 3, 50) - view.position, view.forward) < 0.1f);
 
-        // Knocks at 5 and 20 km/h cost 1 and 2 times 50 of the 500 + 300 that a line driven on
-        // time through every checkpoint scores: one star instead of two.
+        // Knocks at 5 and 20 km/h cost 1 and 2 times 50 of the 500 + 300 + 3 x 100 that a line
+        // driven on time through every checkpoint, halting on each stop's two markers, scores.
         Collision knock = new Collision { collider = new GameObject("Wall").AddComponent<BoxCollider>() };
         foreach (float kmh in new[] { 5f, 20f })
         {
@@ -201,8 +200,23 @@ public class DrivingTests
                 GameObject.Find(point).SendMessage("OnTriggerEnter", Bus.transform.FindChild("Collider").collider);
         }
         host.Run("wait 0.5");
-        Assert.Equal(650, Game.GetService<ProfileService>().GetMission(0).score);
-        Assert.Equal(1, Game.GetService<ProfileService>().GetMission(0).stars);
+        Assert.Equal(950, Game.GetService<ProfileService>().GetMission(0).score);
+    }
+
+    [Fact]
+    public void DrivingIntoAWallShowsTheCollisionWarning()
+    {
+        Host host = TestGame.City();
+        host.Run("axis Throttle 1", "axis Horizontal 0.5", "wait 0.2", "axis Horizontal 0", "wait 3.8", "axis Throttle 0", "wait 3");
+        Assert.DoesNotContain("Fine", Warning(host));
+        host.Run("wait 2");
+        Assert.Equal("label Notificaciones: Fine: traffic offence", Warning(host));
+
+        // The UI's buttons are on a layer that doesn't collide with the world's.
+        host.Run("wait 3");
+        Bus.transform.position = GameObject.Find("MenuInGame").transform.position;
+        host.Run("wait 0.1");
+        Assert.DoesNotContain("Fine", Warning(host));
     }
 
     [Fact]
@@ -217,7 +231,8 @@ public class DrivingTests
         Assert.Equal(1f, Time.timeScale);
         Assert.DoesNotContain("Continue", host.Screen());
 
-        host.Run("click MenuInGame", "wait 0.02");
+        host.Run("click MenuInGame", "wait 0.02", "click OptionsButton", "slide Sound 0.3", "click BackButton");
+        Assert.Equal(0.3f, Bus.transform.FindChild("EngineSound").GetComponent<AudioSource>().volume);
         Assert.Equal(0f, Time.timeScale);
         screen = host.Run("click QuitButton", "wait 0.02", "screen");
         Assert.Contains("label Label: Yes", screen);

@@ -2,6 +2,7 @@
 // search, and the passenger record.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -131,5 +132,24 @@ public class LibraryTests
         Assert.NotNull(ResourcesHelper.FindResource<TextAsset>("ScoreManagement"));
         Assert.Equal("GUIAskForm", ResourcesHelper.FindResource<GameObject>("Forms/GUIAskForm").name);
         Assert.Null(ResourcesHelper.FindResource<GameObject>("NoSuchThing"));
+
+        // A file outside Resources is found, but can't be loaded.
+        string data = Path.Combine(Path.GetTempPath(), "busgame-data-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(data, "Other"));
+        File.WriteAllText(Path.Combine(data, "Other", "Outside.txt"), "text");
+        StringWriter errors = new StringWriter();
+        TextWriter console = Console.Error;
+        Console.SetError(errors);
+        try
+        {
+            EngineHost.Start(data, "Empty");
+            Assert.Null(ResourcesHelper.FindResource<TextAsset>("Outside"));
+        }
+        finally
+        {
+            Console.SetError(console);
+            Directory.Delete(data, true);
+        }
+        Assert.Contains("Error loading 'Outside'", errors.ToString());
     }
 }

@@ -92,10 +92,11 @@ public class PedestrianTests
     {
         Host host = TrafficTests.GoToCity();
         PedestrianScript walker = Walkers()[0];
-        GameObject body = walker.transform.Find("Body").gameObject;
-        body.SendMessage("OnBecameInvisible");
+        Assert.True(walker.animation.isPlaying);
+        // The first-person view looks ahead from the front of the bus; the path lies behind it.
+        host.Run("press ChangeCamera");
         Assert.False(walker.animation.isPlaying);
-        body.SendMessage("OnBecameVisible");
+        host.Run("press ChangeCamera");
         Assert.True(walker.animation.IsPlaying(walker.State == PedestrianScript.PedestrianState.walking ? "walking" : "idle"));
     }
 

@@ -3,6 +3,7 @@
 // FindObjectsOfType gives the components of active scene objects in the order the objects were
 // made, so the last match is the newest.
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -46,6 +47,8 @@ public class UICamera : MonoBehaviour
             if (l.enabled) lines.Add("label " + l.name + ": " + l.text);
         foreach (UISprite s in FindObjectsOfType(typeof(UISprite)))
             if (s.enabled) lines.Add("sprite " + s.name + ": " + s.spriteName);
+        foreach (UISlider s in FindObjectsOfType(typeof(UISlider)))
+            if (s.enabled) lines.Add("slider " + s.name + ": " + s.sliderValue.ToString(CultureInfo.InvariantCulture));
         foreach (string text in GUI.Drawn) lines.Add("gui: " + text);
         return lines;
     }

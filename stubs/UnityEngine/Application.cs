@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Application (levels by name and build index, async
 // loads, quit, paths, platform, language), Time, Screen, QualitySettings, RenderSettings,
-// LayerMask with the layer names and scene order of ProjectSettings/ProjectSettings.txt
-// (lines "layer 8 NGUI", "scene Menu"), Input fed by the host, and Debug printing to the console.
+// LayerMask with the layer names, the layers that don't collide and the scene order of
+// ProjectSettings/ProjectSettings.txt (lines "layer 8 NGUI", "ignore NGUI Default", "scene Menu"), Input fed by the host, and Debug printing to the console.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,6 +24,8 @@ namespace UnityEngine
     {
         static List<string> scenes = new List<string>();
         static Dictionary<int, string> layers = new Dictionary<int, string>();
+        // Pairs of layer names whose colliders never meet ("ignore NGUI Default"), both ways round.
+        internal static HashSet<string> ignoredLayers = new HashSet<string>();
         static string pendingName;
         static int pendingIndex, pendingFrames;
         static AsyncOperation pendingOp;
@@ -111,6 +113,7 @@ namespace UnityEngine
             pendingName = null;
             targetFrameRate = -1;
             scenes = new List<string>();
+            ignoredLayers = new HashSet<string>();
             layers = new Dictionary<int, string> { { 0, "Default" }, { 1, "TransparentFX" }, { 2, "Ignore Raycast" }, { 4, "Water" } };
             string settings = Path.Combine(Path.GetDirectoryName(data), "ProjectSettings", "ProjectSettings.txt");
             if (!File.Exists(settings)) return;
@@ -119,6 +122,7 @@ namespace UnityEngine
                 string[] w = line.Trim().Split(new[] { ' ' }, 3);
                 if (w[0] == "scene" && w.Length > 1) scenes.Add(line.Trim().Substring(6).Trim());
                 else if (w[0] == "layer" && w.Length == 3) layers[int.Parse(w[1], CultureInfo.InvariantCulture)] = w[2];
+                else if (w[0] == "ignore" && w.Length == 3) { ignoredLayers.Add(w[1] + "|" + w[2]); ignoredLayers.Add(w[2] + "|" + w[1]); }
             }
         }
     }

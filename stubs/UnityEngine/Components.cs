@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine): the engine's components and assets as plain holders
 // of what the scripts set — Camera (with the real projection math of WorldToScreenPoint and
-// friends), Rigidbody, colliders, Collision/ContactPoint (settable, for tests), CharacterController
-// (Move moves the transform), renderers and Material, Texture2D (pixels, EncodeToPNG writing a
-// real PNG), audio, ParticleSystem, Animation/AnimationState. No rendering, sound or physics.
+// friends), Rigidbody, colliders, Collision/ContactPoint (made by Physics.cs, settable for tests),
+// CharacterController (Move moves the transform), renderers and Material, Texture2D (pixels,
+// EncodeToPNG writing a real PNG), audio, ParticleSystem, Animation/AnimationState. No rendering
+// or sound.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,7 +36,7 @@ namespace UnityEngine
         public float pixelHeight { get { return pixelRect.height; } }
         float aspect { get { return pixelWidth / pixelHeight; } }
 
-        static IEnumerable<Camera> Live
+        internal static IEnumerable<Camera> Live
         {
             get { return GameObject.scene.Where(g => !g.destroyed && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).Where(c => c != null && c.enabled); }
         }
@@ -50,6 +51,12 @@ namespace UnityEngine
                 return new Vector3(c.x / (orthographicSize * aspect) * 0.5f + 0.5f, c.y / orthographicSize * 0.5f + 0.5f, c.z);
             float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector3(c.x / (c.z * t * aspect) * 0.5f + 0.5f, c.y / (c.z * t) * 0.5f + 0.5f, c.z);
+        }
+        // Whether the camera renders that layer and the point lies in its view, between its clip planes.
+        internal bool Sees(Vector3 p, int layer)
+        {
+            Vector3 v = WorldToViewportPoint(p);
+            return (cullingMask & (1 << layer)) != 0 && v.x >= 0 && v.x <= 1 && v.y >= 0 && v.y <= 1 && v.z >= nearClipPlane && v.z <= farClipPlane;
         }
         // Pixels from the bottom left of the screen; z is the distance in front of the camera.
         public Vector3 WorldToScreenPoint(Vector3 p)
@@ -109,7 +116,7 @@ namespace UnityEngine
         public Collider otherCollider { get; set; }
     }
 
-    // What the physics engine hands to OnCollisionEnter; tests fill it in.
+    // What the physics hands to OnCollisionEnter; tests may fill it in.
     public class Collision
     {
         public Vector3 relativeVelocity { get; set; }
@@ -142,13 +149,13 @@ namespace UnityEngine
     }
 
     // Renderers share their materials until `material(s)` is read, which makes own copies, as in
-    // the engine. isVisible is settable by tests.
+    // the engine. isVisible is kept by the player loop, once a frame.
     public class Renderer : Component
     {
         Material[] mats = new Material[0];
         [NonSerialized] bool own;
         public bool enabled { get; set; } = true;
-        public bool isVisible { get; set; } = true;
+        public bool isVisible { get; internal set; }
 
         void Own()
         {

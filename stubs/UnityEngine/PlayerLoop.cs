@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Behaviour, MonoBehaviour (coroutines, Invoke),
 // the player loop that sends the script messages by reflection (Awake, OnEnable, Start,
-// FixedUpdate, Update, LateUpdate, OnGUI, OnPostRender, OnDisable, OnDestroy, OnLevelWasLoaded),
+// FixedUpdate, Update, LateUpdate, OnBecameVisible/Invisible, OnGUI, OnPostRender, OnDisable,
+// OnDestroy, OnLevelWasLoaded),
 // deferred destruction, level loading, and EngineHost: the host's entry points (not Unity API).
 using System;
 using System.Collections;
@@ -263,6 +264,20 @@ namespace UnityEngine
                 if (mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, message);
         }
 
+        // A renderer is visible while an enabled camera on an active object sees its position; a
+        // change is sent to the scripts on its object.
+        static void UpdateVisibility()
+        {
+            List<Camera> cameras = Camera.Live.ToList();
+            foreach (Renderer r in GameObject.scene.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.components.OfType<Renderer>()).ToList())
+            {
+                bool seen = r.enabled && cameras.Any(c => c.Sees(r.transform.position, r.gameObject.layer));
+                if (seen == r.isVisible) continue;
+                r.isVisible = seen;
+                Send(r.gameObject, seen ? "OnBecameVisible" : "OnBecameInvisible", null);
+            }
+        }
+
         internal static void Step()
         {
             Time.Advance();
@@ -278,7 +293,11 @@ namespace UnityEngine
                         Call(mb, "Start");
                     }
             }
-            if (Time.timeScale > 0) ForEach("FixedUpdate");
+            if (Time.timeScale > 0)
+            {
+                ForEach("FixedUpdate");
+                Physics.Simulate(Time.fixedDeltaTime);
+            }
             ForEach("Update");
             foreach (Invocation inv in invokes.ToArray())
             {
@@ -294,6 +313,7 @@ namespace UnityEngine
                         if (c.done) mb.routines.Remove(c);
                     }
             ForEach("LateUpdate");
+            UpdateVisibility();
             ForEach("OnGUI");
             foreach (MonoBehaviour mb in behaviours.ToArray())
             {
@@ -347,6 +367,7 @@ namespace UnityEngine
             PlayerLoop.laterDestroy.Clear();
             PlayerLoop.invokes.Clear();
             PlayerLoop.behaviours.Clear();
+            Physics.Reset();
             GameObject.scene.Clear();
             Time.Reset();
             Input.Reset();

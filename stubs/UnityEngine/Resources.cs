@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): Resources.Load from <dataPath>/Resources and the
 // XML prefab and scene files (DESIGN.md, "Prefab and scene files"). `.prefab` gives a template
 // GameObject (not in the scene, no messages), `.txt`/`.xml`/`.bytes` a TextAsset, `.png` a
-// Texture2D sized from its header, any other file a blank object of the asked type.
+// Texture2D sized from its header, any other file a blank object of the asked type; a rooted path
+// (a file outside Resources) gives null, as in the engine.
 //
 // XML: <GameObject name tag layer active position rotation scale> (local values; rotation as
 // Euler angles, or 4 numbers for a quaternion; layer a number or a layer name) holding
@@ -44,6 +45,7 @@ namespace UnityEngine
             string key = path + "|" + type.FullName;
             Object found;
             if (cache.TryGetValue(key, out found) && found != null) return found;
+            if (Path.IsPathRooted(path)) return null;
             string full = Path.Combine(Application.dataPath, "Resources", path);
             string dir = Path.GetDirectoryName(full), file = Path.GetFileName(full);
             if (!Directory.Exists(dir)) return null;

@@ -63,7 +63,7 @@ namespace UnityEngine
             Vector3 q = Quaternion.Inverse(localRotation) * (p - localPosition);
             return new Vector3(q.x / localScale.x, q.y / localScale.y, q.z / localScale.z);
         }
-        Vector3 TransformPoint(Vector3 p) { p = ToParent(p); return parentT == null ? p : parentT.TransformPoint(p); }
+        internal Vector3 TransformPoint(Vector3 p) { p = ToParent(p); return parentT == null ? p : parentT.TransformPoint(p); }
         Vector3 InverseTransformPoint(Vector3 p) { return FromParent(parentT == null ? p : parentT.InverseTransformPoint(p)); }
 
         public Vector3 position
@@ -76,7 +76,7 @@ namespace UnityEngine
             get { return parentT == null ? localRotation : parentT.rotation * localRotation; }
             set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
         }
-        Vector3 lossyScale { get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); } }
+        internal Vector3 lossyScale { get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
