@@ -38,7 +38,7 @@ namespace UnityEngine
 
         internal static IEnumerable<Camera> Live
         {
-            get { return GameObject.scene.Where(g => !g.destroyed && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).Where(c => c != null && c.enabled); }
+            get { return GameObject.Live.Select(g => g.GetComponent<Camera>()).Where(c => c != null && c.enabled); }
         }
         public static Camera main { get { return Live.FirstOrDefault(c => c.gameObject.tag == "MainCamera"); } }
         public static Camera mainCamera { get { return main; } }

@@ -108,7 +108,7 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        static IEnumerable<GameObject> Live { get { return scene.Where(g => !g.destroyed && g.activeInHierarchy); } }
+        internal static IEnumerable<GameObject> Live { get { return scene.Where(g => !g.destroyed && g.activeInHierarchy); } }
 
         // A name, or a path "A/B/..." from any object A ("/A/..." from a root object A).
         public static GameObject Find(string name)

@@ -13,7 +13,9 @@ namespace UnityEngine
 {
     static class Physics
     {
-        sealed class Pair { public Collider a, b; }
+        // A collider as this step finds it: its body and its world bounds.
+        sealed class Shape { public Collider collider; public Rigidbody body; public Vector3 min, max; }
+        sealed class Pair { public Shape a, b; }
 
         static Dictionary<long, Pair> touching = new Dictionary<long, Pair>();
 
@@ -34,38 +36,35 @@ namespace UnityEngine
 
         internal static void Simulate(float dt)
         {
-            List<GameObject> live = GameObject.scene.Where(g => !g.destroyed && g.activeInHierarchy).ToList();
+            List<GameObject> live = GameObject.Live.ToList();
             foreach (Rigidbody r in live.Select(g => g.GetComponent<Rigidbody>()).Where(Moving).ToList())
                 r.transform.position += r.velocity * dt;
-            List<Collider> colliders = live.SelectMany(g => g.components.OfType<Collider>())
-                .Where(c => c.enabled && (c is BoxCollider || c is SphereCollider)).ToList();
-            List<Rigidbody> bodies = colliders.Select(Body).ToList();
+            List<Shape> shapes = live.SelectMany(g => g.components.OfType<Collider>())
+                .Where(c => c.enabled && (c is BoxCollider || c is SphereCollider)).Select(Measure).ToList();
             Dictionary<long, Pair> now = new Dictionary<long, Pair>();
-            for (int i = 0; i < colliders.Count; i++)
-                for (int j = 0; j < colliders.Count; j++)
+            for (int i = 0; i < shapes.Count; i++)
+                for (int j = 0; j < shapes.Count; j++)
                 {
-                    Collider a = colliders[i], b = colliders[j];
-                    if (!Moving(bodies[i]) || bodies[i] == bodies[j] || Moving(bodies[j]) && j < i) continue;
-                    if (Application.ignoredLayers.Contains(Application.LayerToName(a.gameObject.layer) + "|" + Application.LayerToName(b.gameObject.layer))) continue;
-                    Vector3 minA, maxA, minB, maxB;
-                    Bounds(a, out minA, out maxA);
-                    Bounds(b, out minB, out maxB);
-                    if (minA.x <= maxB.x && minB.x <= maxA.x && minA.y <= maxB.y && minB.y <= maxA.y && minA.z <= maxB.z && minB.z <= maxA.z)
-                        now[((long)a.GetInstanceID() << 32) + b.GetInstanceID()] = new Pair { a = a, b = b };
+                    Shape a = shapes[i], b = shapes[j];
+                    if (!Moving(a.body) || a.body == b.body || Moving(b.body) && j < i) continue;
+                    if (Application.ignoredLayers.Contains(Application.LayerToName(a.collider.gameObject.layer) + "|" + Application.LayerToName(b.collider.gameObject.layer))) continue;
+                    if (a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y && a.min.z <= b.max.z && b.min.z <= a.max.z)
+                        now[((long)a.collider.GetInstanceID() << 32) + b.collider.GetInstanceID()] = new Pair { a = a, b = b };
                 }
             foreach (KeyValuePair<long, Pair> p in now)
             {
-                bool trigger = p.Value.a.isTrigger || p.Value.b.isTrigger;
+                bool trigger = p.Value.a.collider.isTrigger || p.Value.b.collider.isTrigger;
                 if (!touching.ContainsKey(p.Key)) Send(p.Value, trigger ? "OnTriggerEnter" : "OnCollisionEnter");
                 else if (trigger) Send(p.Value, "OnTriggerStay");
             }
             foreach (KeyValuePair<long, Pair> p in touching)
-                if (!now.ContainsKey(p.Key) && (p.Value.a.isTrigger || p.Value.b.isTrigger)) Send(p.Value, "OnTriggerExit");
+                if (!now.ContainsKey(p.Key) && (p.Value.a.collider.isTrigger || p.Value.b.collider.isTrigger)) Send(p.Value, "OnTriggerExit");
             touching = now;
         }
 
-        // Box: center and size times the lossy scale; sphere: center and radius times the largest scale.
-        static void Bounds(Collider c, out Vector3 min, out Vector3 max)
+        // World bounds. Box: center and size times the lossy scale; sphere: center and radius times
+        // the largest scale.
+        static Shape Measure(Collider c)
         {
             Transform t = c.transform;
             Vector3 s = t.lossyScale, center, half;
@@ -83,8 +82,7 @@ namespace UnityEngine
                 float r = Mathf.Abs(sphere.radius) * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
                 half = new Vector3(r, r, r);
             }
-            min = center - half;
-            max = center + half;
+            return new Shape { collider = c, body = Body(c), min = center - half, max = center + half };
         }
 
         static void Send(Pair p, string message)
@@ -94,26 +92,23 @@ namespace UnityEngine
         }
 
         // To the scripts on the collider's object and on its body's object.
-        static void Send(Collider self, Collider other, string message)
+        static void Send(Shape self, Shape other, string message)
         {
-            object argument = other;
-            Rigidbody body = Body(self), otherBody = Body(other);
+            object argument = other.collider;
             if (message == "OnCollisionEnter")
             {
-                Vector3 minA, maxA, minB, maxB;
-                Bounds(self, out minA, out maxA);
-                Bounds(other, out minB, out maxB);
-                Vector3 point = (Vector3.Max(minA, minB) + Vector3.Min(maxA, maxB)) * 0.5f;
-                Vector3 normal = ((minA + maxA) - (minB + maxB)).normalized;
+                Vector3 point = (Vector3.Max(self.min, other.min) + Vector3.Min(self.max, other.max)) * 0.5f;
+                Vector3 normal = ((self.min + self.max) - (other.min + other.max)).normalized;
                 argument = new Collision
                 {
-                    collider = other,
-                    relativeVelocity = (body != null ? body.velocity : Vector3.zero) - (otherBody != null ? otherBody.velocity : Vector3.zero),
-                    contacts = new[] { new ContactPoint(point, normal, self, other) }
+                    collider = other.collider,
+                    relativeVelocity = (self.body != null ? self.body.velocity : Vector3.zero) - (other.body != null ? other.body.velocity : Vector3.zero),
+                    contacts = new[] { new ContactPoint(point, normal, self.collider, other.collider) }
                 };
             }
-            PlayerLoop.Send(self.gameObject, message, argument);
-            if (body != null && body.gameObject != self.gameObject) PlayerLoop.Send(body.gameObject, message, argument);
+            GameObject go = self.collider.gameObject;
+            PlayerLoop.Send(go, message, argument);
+            if (self.body != null && self.body.gameObject != go) PlayerLoop.Send(self.body.gameObject, message, argument);
         }
     }
 }

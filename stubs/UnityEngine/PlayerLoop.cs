@@ -269,7 +269,7 @@ namespace UnityEngine
         static void UpdateVisibility()
         {
             List<Camera> cameras = Camera.Live.ToList();
-            foreach (Renderer r in GameObject.scene.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.components.OfType<Renderer>()).ToList())
+            foreach (Renderer r in GameObject.Live.SelectMany(g => g.components.OfType<Renderer>()).ToList())
             {
                 bool seen = r.enabled && cameras.Any(c => c.Sees(r.transform.position, r.gameObject.layer));
                 if (seen == r.isVisible) continue;
