@@ -220,6 +220,26 @@ public class DrivingTests
     }
 
     [Fact]
+    public void ABusFacingEastPassesABoxBesideItAndHitsItWhenSteeredIn()
+    {
+        Host host = TestGame.City();
+        GameObject hydrant = new GameObject("Hydrant");
+        hydrant.AddComponent<BoxCollider>();
+        hydrant.transform.position = new Vector3(-20, 0.5f, -34);
+        Bus.transform.position = new Vector3(-50, 0, -40);
+        Bus.transform.rotation = Quaternion.Euler(0, 90, 0);
+        host.Run("axis Throttle 0.5", "wait 9", "axis Throttle 0", "wait 1");
+        Assert.True(Bus.transform.position.x > -10);
+        Assert.DoesNotContain("Fine", Warning(host));
+
+        Speed(0);
+        Bus.transform.position = new Vector3(-50, 0, -40);
+        Bus.transform.rotation = Quaternion.Euler(0, 90, 0);
+        host.Run("axis Throttle 0.5", "axis Horizontal -0.5", "wait 1", "axis Horizontal 0", "wait 7");
+        Assert.Equal("label Notificaciones: Fine: traffic offence", Warning(host));
+    }
+
+    [Fact]
     public void InGameMenuPausesResumesAndLeavesTheLine()
     {
         Host host = TestGame.City();

@@ -1,10 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine): the least of its physics that lets a player drive.
 // Each fixed step an active, non-kinematic rigidbody's object moves by its velocity. Then each
 // enabled box or sphere collider of such a body (on the body's object or below it) meets each
-// other enabled box or sphere collider not of the same body, by axis-aligned world bounds, and the
-// messages go out as in the engine, to the scripts on both colliders' objects and on their
-// bodies' objects: OnTriggerEnter/Stay/Exit with the other collider where either is a trigger,
-// OnCollisionEnter with a Collision otherwise. Layers set apart in ProjectSettings never meet.
+// other enabled box or sphere collider not of the same body, by axis-aligned world bounds (those
+// of a turned box enclose it as turned), and the messages go out as in the engine, to the scripts
+// on both colliders' objects and on their bodies' objects: OnTriggerEnter/Stay/Exit with the
+// other collider where either is a trigger, OnCollisionEnter with a Collision otherwise. Layers
+// set apart in ProjectSettings never meet.
 // No forces, masses, friction or collision response.
 using System.Collections.Generic;
 using System.Linq;
@@ -62,8 +63,8 @@ namespace UnityEngine
             touching = now;
         }
 
-        // World bounds. Box: center and size times the lossy scale; sphere: center and radius times
-        // the largest scale.
+        // World bounds. Box: the axis-aligned bounds enclosing the box of center and size times the
+        // lossy scale, turned as its object is; sphere: center and radius times the largest scale.
         static Shape Measure(Collider c)
         {
             Transform t = c.transform;
@@ -72,8 +73,9 @@ namespace UnityEngine
             if (box != null)
             {
                 center = t.TransformPoint(box.center);
-                half = Vector3.Scale(box.size, s) * 0.5f;
-                half = new Vector3(Mathf.Abs(half.x), Mathf.Abs(half.y), Mathf.Abs(half.z));
+                Vector3 e = Vector3.Scale(box.size, s) * 0.5f;
+                Vector3 x = t.rotation * new Vector3(e.x, 0, 0), y = t.rotation * new Vector3(0, e.y, 0), z = t.rotation * new Vector3(0, 0, e.z);
+                half = new Vector3(Mathf.Abs(x.x) + Mathf.Abs(y.x) + Mathf.Abs(z.x), Mathf.Abs(x.y) + Mathf.Abs(y.y) + Mathf.Abs(z.y), Mathf.Abs(x.z) + Mathf.Abs(y.z) + Mathf.Abs(z.z));
             }
             else
             {
