@@ -74,8 +74,8 @@ namespace UnityEngine
             {
                 center = t.TransformPoint(box.center);
                 Vector3 e = Vector3.Scale(box.size, s) * 0.5f;
-                Vector3 x = t.rotation * new Vector3(e.x, 0, 0), y = t.rotation * new Vector3(0, e.y, 0), z = t.rotation * new Vector3(0, 0, e.z);
-                half = new Vector3(Mathf.Abs(x.x) + Mathf.Abs(y.x) + Mathf.Abs(z.x), Mathf.Abs(x.y) + Mathf.Abs(y.y) + Mathf.Abs(z.y), Mathf.Abs(x.z) + Mathf.Abs(y.z) + Mathf.Abs(z.z));
+                Quaternion q = t.rotation;
+                half = Abs(q * new Vector3(e.x, 0, 0)) + Abs(q * new Vector3(0, e.y, 0)) + Abs(q * new Vector3(0, 0, e.z));
             }
             else
             {
@@ -86,6 +86,8 @@ namespace UnityEngine
             }
             return new Shape { collider = c, body = Body(c), min = center - half, max = center + half };
         }
+
+        static Vector3 Abs(Vector3 v) { return new Vector3(Mathf.Abs(v.x), Mathf.Abs(v.y), Mathf.Abs(v.z)); }
 
         static void Send(Pair p, string message)
         {
