@@ -401,6 +401,13 @@ public class BusService : GameService {
 
     private void DisableWarning() {
         blinkLightsController.BlinksOff();
+        // The turn signal still in use blinks again once the hazard lights are off.
+        if(currentSignalState == SignalStates.Left) {
+            blinkLightsController.LeftBlinkOn();
+        }
+        else if(currentSignalState == SignalStates.Right) {
+            blinkLightsController.RightBlinkOn();
+        }
     }
 
     #endregion

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -45,7 +46,7 @@ public class Detect : BehaviorTask
         base.Setup(node);
 
         // Targets are found once during Setup, so tagged objects created later are never seen.
-        if (node.Attributes["tag"] != null && node.Attributes["tag"].Name != string.Empty)
+        if (node.Attributes["tag"] != null && node.Attributes["tag"].Value != string.Empty)
         {
 			targets = GameObject.FindGameObjectsWithTag(node.Attributes["tag"].Value);
         }
@@ -55,11 +56,11 @@ public class Detect : BehaviorTask
             Debug.LogError("Targets not found");
         }
 
-        if (node.Attributes["radius"] != null && node.Attributes["radius"].Name != string.Empty)
+        if (node.Attributes["radius"] != null && node.Attributes["radius"].Value != string.Empty)
         {
-            // Parsing uses the current culture and throws on bad text. Without the attribute the
-            // radius stays 0.
-            radius = float.Parse(node.Attributes["radius"].Value);
+            // Parsing reads a dot as the decimal point in any culture and throws on bad text.
+            // Without the attribute, or with an empty one, the radius stays 0.
+            radius = float.Parse(node.Attributes["radius"].Value, CultureInfo.InvariantCulture);
         }
     }
 

@@ -31,6 +31,9 @@ public class GUINotificationsFormScript : FormScript
         // Notifications
         uiNotifications = myTransform.FindChild("Notificaciones").GetComponentInChildren<UILabel>();
 
+        // Sprite arrow
+        uiArrow = myTransform.FindChild("Arrow").GetComponent<UISprite>();
+
         this.uiAnchorBottom = uiAnchorBottom.GetComponentInChildren<UIAnchor>();
         this.uiAnchorBottom.uiCamera = nguiService.GetMainCamera; 
 

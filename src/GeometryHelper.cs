@@ -40,13 +40,13 @@ public sealed class GeometryHelper
         float y = ((p3.y - p4.y) * (p1.x * p2.y - p1.y * p2.x) - (p1.y - p2.y) * (p3.x * p4.y - p3.y * p4.x)) / d;
         Vector2 P = new Vector2(x, y);
 
-        // Containment is tested on x against the x range of each segment.
-        if (x < Math.Min(p1.x, p2.x) || x > Math.Max(p1.x, p2.x))
+        // Containment is tested on x and y against the ranges of each segment.
+        if (x < Math.Min(p1.x, p2.x) || x > Math.Max(p1.x, p2.x) || y < Math.Min(p1.y, p2.y) || y > Math.Max(p1.y, p2.y))
         {
             return false;
         }
 
-        if (x < Math.Min(p3.x, p4.x) || x > Math.Max(p3.x, p4.x))
+        if (x < Math.Min(p3.x, p4.x) || x > Math.Max(p3.x, p4.x) || y < Math.Min(p3.y, p4.y) || y > Math.Max(p3.y, p4.y))
         {
             return false;
         }

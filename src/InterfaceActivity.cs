@@ -210,27 +210,31 @@ public class InterfaceActivity : GUIActivity
     #region private
     private void ShowLeftSignal()
     {
+        leftRearviewMirrorTween.onFinished -= leftRearviewMirrorTweenFinished;
         leftRearviewMirrorTween.Play(true);
     }
 
     private void ShowRightSignal()
     {
+        rightRearviewMirrorTween.onFinished -= rightRearviewMirrorTweenFinished;
         rightRearviewMirrorTween.Play(true);
     }
 
     /// <summary>
-    /// The handler is added on every hide and removed only when it fires; it reports the mirror as
-    /// hidden once the slide-out ends.
+    /// The handler is added once on a hide and removed when it fires or when the mirror is shown
+    /// again first; it reports the mirror as hidden once the slide-out ends.
     /// </summary>
     private void HideLeftSignal()
     {
         leftRearviewMirrorTween.Play(false);
+        leftRearviewMirrorTween.onFinished -= leftRearviewMirrorTweenFinished;
         leftRearviewMirrorTween.onFinished += leftRearviewMirrorTweenFinished;
     }
 
     private void HideRightSignal()
     {
         rightRearviewMirrorTween.Play(false);
+        rightRearviewMirrorTween.onFinished -= rightRearviewMirrorTweenFinished;
         rightRearviewMirrorTween.onFinished += rightRearviewMirrorTweenFinished;
     }
 

@@ -69,11 +69,12 @@ public class ListViewRow : MouseControl {
     }
 
     /// <summary>
-    /// Ends any press so a drag never leaves the row selected.
+    /// Undoes the press once, so a drag leaves a toggle row as it was drawn and a plain row unpressed.
     /// </summary>
     protected override void OnDrag(Vector2 delta)
     {
-        bPressed = false;
+        if (!bDrag)
+            bPressed = isToogle && !bPressed;
         bDrag = true;
     }
 

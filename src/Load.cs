@@ -31,7 +31,7 @@ public class Load : BehaviorTask
         // Reset to -1 so a missing scene attribute disables loading; a bad number throws.
         sceneToLoad = -1;
 
-        if (node.Attributes["scene"] != null && node.Attributes["scene"].Name != string.Empty)
+        if (node.Attributes["scene"] != null && node.Attributes["scene"].Value != string.Empty)
         {
             sceneToLoad = int.Parse(node.Attributes["scene"].Value);
         }

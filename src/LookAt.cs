@@ -35,12 +35,12 @@ public class LookAt : BehaviorTask
 
 		string targetName = "null";
         // "target" is looked up by object name and takes precedence over "tag".
-        if (node.Attributes["target"] != null && node.Attributes["target"].Name != string.Empty)
+        if (node.Attributes["target"] != null && node.Attributes["target"].Value != string.Empty)
         {
 			targetName = node.Attributes["target"].Value;
             target = GameObject.Find(targetName);
         }
-        else if (node.Attributes["tag"] != null && node.Attributes["tag"].Name != string.Empty)
+        else if (node.Attributes["tag"] != null && node.Attributes["tag"].Value != string.Empty)
         {
 			targetName = node.Attributes["tag"].Value;
             target = GameObject.FindGameObjectWithTag(targetName);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -54,12 +55,12 @@ public class Move : BehaviorTask
 		}
 
 		string targetName = "null";
-        if (node.Attributes["target"] != null && node.Attributes["target"].Name != string.Empty)
+        if (node.Attributes["target"] != null && node.Attributes["target"].Value != string.Empty)
         {
 			targetName = node.Attributes["target"].Value;
             target = GameObject.Find(targetName);
         }
-        else if (node.Attributes["tag"] != null && node.Attributes["tag"].Name != string.Empty)
+        else if (node.Attributes["tag"] != null && node.Attributes["tag"].Value != string.Empty)
         {
 			targetName = node.Attributes["tag"].Value;
             target = GameObject.FindGameObjectWithTag(targetName);
@@ -72,9 +73,9 @@ public class Move : BehaviorTask
 			
         // Without an offset the target must be reached exactly; a distance of 0 still counts as
         // arrived.
-        if (node.Attributes["offset"] != null && node.Attributes["offset"].Name != string.Empty)
+        if (node.Attributes["offset"] != null && node.Attributes["offset"].Value != string.Empty)
         {
-            targetOffset = float.Parse(node.Attributes["offset"].Value);    
+            targetOffset = float.Parse(node.Attributes["offset"].Value, CultureInfo.InvariantCulture);    
         }
     }
 }

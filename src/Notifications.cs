@@ -116,14 +116,21 @@ public static class Notifications
     }
 
     /// <summary>
-    /// Invoke does not take the lock and walks the live list, so a handler that adds or removes a
-    /// listener for the same key during the call makes the enumeration throw.
+    /// Invoke walks a copy of the list taken under the lock, so a handler may add or remove a
+    /// listener for the same key during the call; the change holds from the next call on.
     /// </summary>
     public static void Invoke(ulong key)
     {
-        if (sortedEventTable.ContainsKey(key))
+        List<PriorityDelegate> priorityHandlers = null;
+        lock (sortedEventTable)
         {
-            List<PriorityDelegate> priorityHandlers = sortedEventTable[key];
+            if (sortedEventTable.ContainsKey(key))
+            {
+                priorityHandlers = new List<PriorityDelegate>(sortedEventTable[key]);
+            }
+        }
+        if (priorityHandlers != null)
+        {
             foreach (PriorityDelegate deleg in priorityHandlers)
             {
                 // The stored delegate is cast back to the callback type, which holds because this
@@ -241,9 +248,16 @@ public static class Notifications<T>
 
     public static void Invoke(ulong key, T arg1)
     {
-        if (sortedEventTable.ContainsKey(key))
+        List<PriorityDelegate> priorityHandlers = null;
+        lock (sortedEventTable)
         {
-            List<PriorityDelegate> priorityHandlers = sortedEventTable[key];
+            if (sortedEventTable.ContainsKey(key))
+            {
+                priorityHandlers = new List<PriorityDelegate>(sortedEventTable[key]);
+            }
+        }
+        if (priorityHandlers != null)
+        {
             foreach (PriorityDelegate deleg in priorityHandlers)
             {
                 Callback<T> v = (Callback<T>)deleg.handler;
@@ -353,9 +367,16 @@ public static class Notifications<T, U>
 
     public static void Invoke(ulong key, T arg1, U arg2)
     {
-        if (sortedEventTable.ContainsKey(key))
+        List<PriorityDelegate> priorityHandlers = null;
+        lock (sortedEventTable)
         {
-            List<PriorityDelegate> priorityHandlers = sortedEventTable[key];
+            if (sortedEventTable.ContainsKey(key))
+            {
+                priorityHandlers = new List<PriorityDelegate>(sortedEventTable[key]);
+            }
+        }
+        if (priorityHandlers != null)
+        {
             foreach (PriorityDelegate deleg in priorityHandlers)
             {
                 Callback<T, U> v = (Callback<T, U>)deleg.handler;
@@ -465,9 +486,16 @@ public static class Notifications<T, U, V>
 
     public static void Invoke(ulong key, T arg1, U arg2, V arg3)
     {
-        if (sortedEventTable.ContainsKey(key))
+        List<PriorityDelegate> priorityHandlers = null;
+        lock (sortedEventTable)
         {
-            List<PriorityDelegate> priorityHandlers = sortedEventTable[key];
+            if (sortedEventTable.ContainsKey(key))
+            {
+                priorityHandlers = new List<PriorityDelegate>(sortedEventTable[key]);
+            }
+        }
+        if (priorityHandlers != null)
+        {
             foreach (PriorityDelegate deleg in priorityHandlers)
             {
                 Callback<T, U, V> v = (Callback<T, U, V>)deleg.handler;

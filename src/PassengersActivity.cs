@@ -53,6 +53,8 @@ public class PassengersActivity : Activity
     private float passengerHeight = 0.15f;
     private Transform busAccessTransform;
     private Transform busPreAccessTransform;
+    // Where PostExitTransform sits on the bus before any stop shifts it
+    private Vector3? postExitLocalPosition;
 
     #endregion
 
@@ -333,6 +335,11 @@ public class PassengersActivity : Activity
 
         // Destination path preparation
         Transform exitPostPath = busService.PostExitTransform;
+        if (postExitLocalPosition == null)
+        {
+            postExitLocalPosition = exitPostPath.localPosition;
+        }
+        exitPostPath.localPosition = postExitLocalPosition.Value;
         Vector3 positionPosPath = exitPostPath.position;
         Vector3 vectorExitNormalized = positionPosPath - busService.BusTransform.position;
         vectorExitNormalized.Normalize();
@@ -341,8 +348,8 @@ public class PassengersActivity : Activity
         vectorExitNormalized.y = 0;
         positionPosPath += (vectorExitNormalized / 2.0f);
         positionPosPath.y = passengerHeight;
-        // This moves the shared PostExitTransform itself, so the shift builds up by about half a
-        // unit at every stop.
+        // This moves the shared PostExitTransform itself; it was put back first, so the shift does
+        // not build up from stop to stop.
         exitPostPath.position = positionPosPath;
 
         Transform exitPath = busService.ExitTransform;

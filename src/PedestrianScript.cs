@@ -7,8 +7,8 @@ using System;
 /// </summary>
 public class PedestrianScript : MonoBehaviour {
 	/// <summary>
-	/// This is compared against the fourth power of the distance to the destination, since the
-	/// distance is already squared. So 0.01 means within about 0.32 units.
+	/// Its square root is compared against the squared distance to the destination, so 0.01 means
+	/// within about 0.32 units.
 	/// </summary>
 	const float minDist = 0.01f;
 	// Traveled distance
@@ -115,7 +115,8 @@ public class PedestrianScript : MonoBehaviour {
 				metersWalked = 0;
 				state = PedestrianState.walking;
 				UpdateDirection(currentPos, destinationPointPosition);
-				animation.Play("walking");
+				if (!bStopAnimations)
+					animation.Play("walking");
 			}
 			else if (state == PedestrianState.walking) {
 				// Try to change lane
@@ -135,7 +136,8 @@ public class PedestrianScript : MonoBehaviour {
 				else if (action == PedestrianPathService.PedestrianAction.WalkAndSleep) {
 					startTime = Time.time;
 					state = PedestrianState.sleeping;
-					animation.Play("idle");
+					if (!bStopAnimations)
+						animation.Play("idle");
 				}
 			}
 			else if (state == PedestrianState.changing) {
@@ -190,18 +192,17 @@ public class PedestrianScript : MonoBehaviour {
 		// A squared distance is used to avoid a square root. lastD tracks the smallest value seen.
 		float currD = (currentPos - destinationPointPosition).sqrMagnitude;
 
-		// A rise in distance resets lastD, so the following frame always counts as approaching
-		// again.
+		// A rise in distance means the point was passed: currD takes the arrival threshold itself,
+		// and lastD is reset. An unchanged distance (a paused game) is neither.
 		if (currD < lastD)
 			lastD = currD;
-		else {
+		else if (currD > lastD) {
 			currD = minDistSqrt;
 			lastD = float.MaxValue;
 		}
 
-		// currD is a squared distance, so this compares the fourth power of the distance against
-		// minDist.
-		if (currD*currD < minDist) {
+		// currD is a squared distance, so it is compared against the square root of minDist.
+		if (currD <= minDistSqrt) {
 		    var temp = this.destinationPoint;
 		    // The point just reached becomes the origin. The next point is asked for using the old
 		    // origin, presumably so the service can avoid going straight back.
@@ -232,7 +233,8 @@ public class PedestrianScript : MonoBehaviour {
 
 	void UpdateDirection(Vector3 or, Vector3 dest) {
 		// Heights are flattened so the pedestrian never tilts or climbs toward a point at another
-		// height.
+		// height. A new heading starts a new approach, so the closest distance seen is forgotten.
+		lastD = float.MaxValue;
 		or.y = 0;
 		dest.y = 0;
 		direction = dest - or;

@@ -119,19 +119,21 @@ public class ProfileService : GameService
                                 Game.Blackboard.SetVariable("fx_volume", fxVolume.ToString(), true);
                                 Game.Blackboard.SetVariable("quality", ((int)quality).ToString(), true);
                                 MaxLevelReached = (int)storageService.Read<int>();
-                                // This reads MaxLevelReached+1 records. A saved line number with
-                                // no match in levelScores leaves its score and stars unread, which
-                                // shifts every later read.
+                                // This reads MaxLevelReached+1 records. Score and stars are read
+                                // even for a saved line number with no match in levelScores, so
+                                // later reads stay aligned.
                                 for (int max = 0; max <= MaxLevelReached; max++)
                                 {
                                     int levelNumber = (int)storageService.Read<int>();
+                                    // Read score & stars
+                                    int score = (int)storageService.Read<int>();
+                                    int stars = (int)storageService.Read<int>();
                                     for (int i = 0; i < nLevels; i++)
                                     {
                                         if (levelScores[i].lineNumber == levelNumber)
                                         {
-                                            // Read score & stars
-                                            levelScores[i].score = (int)storageService.Read<int>();
-                                            levelScores[i].stars = (int)storageService.Read<int>();
+                                            levelScores[i].score = score;
+                                            levelScores[i].stars = stars;
                                             levelScores[i].locked = false;
                                             break;
                                         }
@@ -233,6 +235,7 @@ public class ProfileService : GameService
         RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\SELLANIA\\NYC Bus Simulator",false);
         if (key != null) {
             object value = key.GetValue("Language");
+            key.Close();
             if (value != null) {
                 string lang = value.ToString();
                 switch (lang) {
@@ -310,6 +313,7 @@ public class ProfileService : GameService
         RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\SELLANIA\\NYC Bus Simulator",true);
         if (key != null) {
             key.SetValue("Language", lang);
+            key.Close();
         }
     }
 

@@ -90,10 +90,10 @@ public sealed class RandomHelper
 			 	Debug.LogWarning("Weight can not be negative");
 			}
 			
-			total += weight;
+			total += Mathf.Max(weight, 0);
 		}
         
-        // The total is the sum of all weights, negatives included; for {1,2,1} the roll is 0..3.
+        // The total is the sum of the positive weights; for {1,2,1} the roll is 0..3.
         int rand = Int(total);
         int step = 0;
         int index = 0;

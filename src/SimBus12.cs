@@ -376,13 +376,12 @@ public class SimBus12 : Game
             float console_volume = Game.Blackboard.GetVariable<float>("fx_volume");
 
             // Every AudioSource except the music source and those whose parent is tagged Player
-            // gets the effects volume. transform.parent is read, so each source is expected to
-            // have a parent.
+            // gets the effects volume; a source at the hierarchy root has no parent and gets it too.
             AudioSource[] asInstances = UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)) as AudioSource[];
             for (int i = 0; i < asInstances.Length; i++)
             {
                 if (asInstances[i] != this.audioSourceGeneral
-                    && asInstances[i].transform.parent.tag != "Player")
+                    && (asInstances[i].transform.parent == null || asInstances[i].transform.parent.tag != "Player"))
                 {
                     asInstances[i].volume = console_volume;
                 }

@@ -37,11 +37,11 @@ public class VehicleCar : Vehicle
     protected virtual void Update()
     {
         base.Update();
-        // Wheels spin only while moving forward and only if the wheel lookup ran. The angle
-        // accumulates each frame before being applied.
+        // Wheels spin only while moving forward and only if the wheel lookup ran. Each frame turns
+        // them by that frame's travel.
         if (this.Physics.velocity > 0 && this.wheelFR != null)
         {
-            this.angle += this.Physics.velocity * Time.deltaTime;
+            this.angle = this.Physics.velocity * Time.deltaTime;
             this.wheelFR.Rotate(this.angle, 0, 0);
             this.wheelFL.Rotate(this.angle, 0, 0);
             this.wheelBR.Rotate(this.angle, 0, 0);

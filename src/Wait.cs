@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -31,9 +32,9 @@ public class Wait : BehaviorTask
     {
         base.Setup(node);
 
-        if (node.Attributes["time"] != null && node.Attributes["time"].Name != string.Empty)
+        if (node.Attributes["time"] != null && node.Attributes["time"].Value != string.Empty)
         {
-            waitTimeOriginal = waitTime = float.Parse(node.Attributes["time"].Value);     
+            waitTimeOriginal = waitTime = float.Parse(node.Attributes["time"].Value, CultureInfo.InvariantCulture);     
         }
     }
 }

@@ -1,5 +1,6 @@
 // Behaviour trees, locomotion and character animation (issue 11): objects made in the running
 // game, their trees given as text assets.
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,25 @@ public class AITests
         host.Run("wait 1");
         Assert.Equal(stop, agent.transform.position);
         Assert.Equal(Vector3.zero, shortSighted.transform.position);
+    }
+
+    [Fact]
+    public void ATreeReadsItsNumbersWithADotWhateverTheCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Host host = TestGame.Boot();
+            new GameObject("Goal").transform.position = new Vector3(0, 0, 10);
+            GameObject agent = Agent("<move target='Goal' offset='2.5'/>");
+            host.Run("wait 6");
+            Assert.InRange(10 - agent.transform.position.z, 2.45f, 2.5f);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

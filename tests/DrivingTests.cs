@@ -146,6 +146,13 @@ public class DrivingTests
         Assert.Contains("label Label: 0/2", host.Screen());
         GameObject.Find("Point1").SendMessage("OnTriggerEnter", Bus.transform.FindChild("Collider").collider);
         Assert.Contains("label Label: 1/2", host.Screen());
+
+        // The flat arrow in place of the 3D one.
+        GUINotificationsFormScript hud = (GUINotificationsFormScript)UnityEngine.Object.FindObjectOfType(typeof(GUINotificationsFormScript));
+        Assert.NotNull(GameObject.Find("Arrow(Clone)"));
+        hud.Set3DArrow(false);
+        Assert.Null(GameObject.Find("Arrow(Clone)"));
+        Assert.Contains("sprite Arrow: arrow", host.Run("wait 0.02", "screen"));
     }
 
     [Fact]

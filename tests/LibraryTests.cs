@@ -58,6 +58,7 @@ public class LibraryTests
         hit = new Vector2(-1, -1);
         Assert.False(GeometryHelper.SegmentIntersection(new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1), ref hit));
         Assert.False(GeometryHelper.SegmentIntersection(new Vector2(0, 0), new Vector2(1, 0), new Vector2(3, 1), new Vector2(3, -1), ref hit));
+        Assert.False(GeometryHelper.SegmentIntersection(new Vector2(0, 0), new Vector2(0, 2), new Vector2(-1, 5), new Vector2(1, 5), ref hit));
         Assert.Equal(new Vector2(-1, -1), hit);
         Assert.True(GeometryHelper.LineIntersection(new Vector2(0, 0), new Vector2(1, 0), new Vector2(3, 1), new Vector2(3, 2), ref hit));
         Assert.Equal(new Vector2(3, 0), hit);

@@ -105,6 +105,7 @@ public class MenuTests
         GameObject speaker = new GameObject("Speaker");
         speaker.transform.parent = new GameObject("Radio").transform;
         AudioSource effects = speaker.AddComponent<AudioSource>();
+        AudioSource jukebox = new GameObject("Jukebox").AddComponent<AudioSource>();
         AudioSource music = GameObject.Find("SimBus12").GetComponent<AudioSource>();
 
         host.Run("slide Music 0.2");
@@ -113,7 +114,7 @@ public class MenuTests
         Assert.Equal(0.2f, ReadSlot().music);
         host.Run("slide Sound 0.3");
         Assert.Equal(0.3f, Game.Blackboard.GetVariable<float>("fx_volume"));
-        Assert.Equal(new[] { 0.3f, 0.2f }, new[] { effects.volume, music.volume });
+        Assert.Equal(new[] { 0.3f, 0.3f, 0.2f }, new[] { effects.volume, jukebox.volume, music.volume });
         Assert.Equal(0.3f, ReadSlot().fx);
 
         host.Run("click FlagFrance");
@@ -203,6 +204,23 @@ public class MenuTests
         Assert.Contains("sprite lock: check\nsprite star1: star\nsprite star2: star\nsprite star3: star_gray\n"
             + "sprite BackGround: row\nsprite lock: check\nsprite star1: star_gray\nsprite star2: star_gray\nsprite star3: star_gray\n"
             + "sprite BackGround: row\nsprite lock: lock", host.Run("click PlayButton", "wait 0.1", "screen"));
+    }
+
+    [Fact]
+    public void ASavedLineMissingFromTheLineDataIsSkippedWithItsScoreAndStars()
+    {
+        TestGame.Boot();
+        using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(TestGame.SaveFolder, "slot.000"))))
+        {
+            writer.Write("English");
+            foreach (object value in new object[] { 1, 0.5f, 0.5f, 1, 7, 500, 2, 0, 900, 3 })
+            {
+                if (value is int) writer.Write((int)value); else writer.Write((float)value);
+            }
+        }
+        TestGame.Boot(keepProfile: true).Run("wait 0.1");
+        LevelInfo line = Game.GetService<ProfileService>().GetMission(0);
+        Assert.Equal(new object[] { 900, 3, false }, new object[] { line.score, line.stars, line.locked });
     }
 
     class Slot

@@ -88,6 +88,20 @@ public class PedestrianTests
     }
 
     [Fact]
+    public void APedestrianPassingAPointAtAnotherHeightHeadsOnToTheNext()
+    {
+        Host host = TrafficTests.GoToCity();
+        PedestrianPath near = Path("Sidewalk");
+        List<PedestrianPoint> points = near.pathPoints;
+        points[1].transform.position += Vector3.up;
+        PedestrianScript walker = Walkers()[0];
+        walker.Init(near.pathNumber, 100, 3, points[0].transform.position, Vector3.forward, points[0], points[1]);
+        host.Run("wait 1.5");
+        Assert.Same(points[1], walker.originPoint);
+        Assert.Same(points[2], walker.destinationPoint);
+    }
+
+    [Fact]
     public void AnimationsStopWhileNoCameraSeesAPedestrian()
     {
         Host host = TrafficTests.GoToCity();

@@ -54,6 +54,10 @@ public class TrafficTests
         Assert.NotEqual(Quaternion.identity, spin);
         foreach (string wheel in new[] { "modelFR", "modelRL", "modelRR" })
             Assert.Equal(spin, car.transform.Find(wheel).localRotation);
+        // At a steady speed the wheels turn by each frame's travel: 10 degrees in 0.5 s.
+        Vector3 facing = car.transform.Find("modelFL").forward;
+        host.Run("wait 0.5");
+        Assert.Equal(car.cruiseSpeed * 0.5f, Vector3.Angle(facing, car.transform.Find("modelFL").forward), 1);
 
         car.OnCollision(new Collision());
         Assert.InRange(car.waitTimeAfterCollision, 2f, 5f);
