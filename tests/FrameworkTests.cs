@@ -121,18 +121,19 @@ public class FrameworkTests
     {
         Callback<int> once = null;
         once = v => { heard.Add("once " + v); Notifications<int>.RemoveListener("FrameworkTest2", once); Notifications<int>.AddListener("FrameworkTest2", Mid); };
-        Callback first = null;
+        Callback first = null, second = () => heard.Add("second");
         first = () => { heard.Add("first"); Notifications.RemoveListener("FrameworkTest2", first); };
         Notifications<int>.AddListener("FrameworkTest2", once, 1);
         Notifications<int>.AddListener("FrameworkTest2", Low);
         Notifications.AddListener("FrameworkTest2", first, 1);
-        Notifications.AddListener("FrameworkTest2", () => heard.Add("second"));
+        Notifications.AddListener("FrameworkTest2", second);
         Notifications<int>.Invoke("FrameworkTest2", 1);
         Notifications<int>.Invoke("FrameworkTest2", 2);
         Notifications.Invoke("FrameworkTest2");
         Notifications.Invoke("FrameworkTest2");
         Notifications<int>.RemoveListener("FrameworkTest2", Low);
         Notifications<int>.RemoveListener("FrameworkTest2", Mid);
+        Notifications.RemoveListener("FrameworkTest2", second);
         Assert.Equal(new[] { "once 1", "low 1", "mid 2", "low 2", "first", "second", "second" }, heard);
     }
 }

@@ -212,11 +212,14 @@ public class MenuTests
         TestGame.Boot();
         using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(TestGame.SaveFolder, "slot.000"))))
         {
+            // Language, quality, fx and music volumes, max level, then line 7's record before line 0's.
             writer.Write("English");
-            foreach (object value in new object[] { 1, 0.5f, 0.5f, 1, 7, 500, 2, 0, 900, 3 })
-            {
-                if (value is int) writer.Write((int)value); else writer.Write((float)value);
-            }
+            writer.Write(1);
+            writer.Write(0.5f);
+            writer.Write(0.5f);
+            writer.Write(1);
+            foreach (int value in new[] { 7, 500, 2, 0, 900, 3 })
+                writer.Write(value);
         }
         TestGame.Boot(keepProfile: true).Run("wait 0.1");
         LevelInfo line = Game.GetService<ProfileService>().GetMission(0);
