@@ -22,7 +22,7 @@ public class GUILoadFormScript : FormScript
     /// </summary>
     public void Awake()
     {
-        uiSlider = GetComponentInChildren<UISlider>() as UISlider;
+        uiSlider = GetComponentInChildren<UISlider>();
     }
 
     /// <summary>

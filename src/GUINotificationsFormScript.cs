@@ -45,7 +45,7 @@ public class GUINotificationsFormScript : FormScript
         SetNotificationText(" ", Color.black);
 
         // Prefab
-        gobArrow = (GameObject) GameObject.Instantiate((GameObject)Resources.Load("Prefabs/Arrow"));
+        gobArrow = (GameObject) GameObject.Instantiate(Resources.Load("Prefabs/Arrow"));
         gobArrow.SetActiveRecursively(false);
         gobArrowTransform = gobArrow.transform;
     }

@@ -202,7 +202,7 @@ public class PassengersActivity : Activity
             placePosition.y = passengerHeight;
             gob = (GameObject)Instantiate(
                 prefabPassenger,
-                placePosition + ((float)(p * dist) * busForward),
+                placePosition + (p * dist * busForward),
                 Quaternion.identity
             );
             gob.transform.forward = bp.transform.forward;

@@ -76,7 +76,7 @@ public class PedestrianScript : MonoBehaviour {
 	}
 
 	public void Start() {
-		pedestrianPathService = (PedestrianPathService) Game.GetService<PedestrianPathService>();
+		pedestrianPathService = Game.GetService<PedestrianPathService>();
 	}
 
 	public void Init(int path, int meters, int seconds, Vector3 initPosition, Vector3 direction, PedestrianPoint origin, PedestrianPoint destination) {

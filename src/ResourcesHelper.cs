@@ -27,7 +27,7 @@ public static class ResourcesHelper
             Debug.LogWarning("'" + file + "' not found!");
         }
 
-        return resource as T;
+        return resource;
     }
 
     /// <summary>

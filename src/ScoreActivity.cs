@@ -127,8 +127,8 @@ public class ScoreActivity : Activity {
         TextAsset pointsXML = (TextAsset)Resources.Load("ScoreManagement", typeof(TextAsset));
         xmlLevelInfo.LoadXml(pointsXML.text);
 
-        XmlNode myXmlNode = (XmlNode)xmlLevelInfo.FirstChild;
-        XmlNodeList myNodeList = (XmlNodeList)(xmlLevelInfo.ChildNodes);
+        XmlNode myXmlNode = xmlLevelInfo.FirstChild;
+        XmlNodeList myNodeList = xmlLevelInfo.ChildNodes;
 
         // The root element is read as the second child of the document, so ScoreManagement.xml
         // must begin with an XML declaration before the root. Without one, index 1 is not the root
@@ -248,19 +248,19 @@ public class ScoreActivity : Activity {
     // Puntuación con sistema de penalizaciones para la Satisfacción (Tiempo no incluido)
     void EvaluateSatisfaction() {
         // Penalización de las frenadas : número de infracciones  * puntuación de evaluación
-        int brakePenalization = (int)(brakeInfractionCount * brakeEvaluation);
+        int brakePenalization = brakeInfractionCount * brakeEvaluation;
         Debug.Log("PENALIZACIÓN DE FRENADAS: número de infracciones = " + brakeInfractionCount + ". Se restarán " + brakePenalization);
 
         // Penalización de los giros : número de infracciones  * puntuación de evaluación
-        int turnPenalization = (int)(turnInfractionCount * badTurnEvaluation);
+        int turnPenalization = turnInfractionCount * badTurnEvaluation;
         Debug.Log("PENALIZACIÓN DE GIROS: número de infracciones = " + turnInfractionCount + ". Se restarán " + turnPenalization);
 
         // Penalización de las colisiones : número de infracciones  * puntuación de evaluación
-        int collisionPenalization = (int)(collisionInfractionCount * collisionEvaluation);
+        int collisionPenalization = collisionInfractionCount * collisionEvaluation;
         Debug.Log("PENALIZACIÓN DE COLISIONES: número de infracciones = " + collisionInfractionCount + ". Se restarán " + collisionPenalization);
 
         // Penalización de velocidad : número de infracciones * puntuación de evaluación
-        int speedPenalization = (int)(speedInfractionCount * speedEvaluation);
+        int speedPenalization = speedInfractionCount * speedEvaluation;
         Debug.Log("PENALIZACIÓN DE VELOCIDAD: número de infracciones = " + speedInfractionCount + ". Se restarán " + speedPenalization);
 
         //(número de checkpoints cruzados  /  número de checkpoints) * puntuación de evaluación
