@@ -90,8 +90,7 @@ public class LevelInfo
     {
         int minutes = (int)(t / 60.0f);
         int seconds = (int)(t % 60.0f);
-        string retValue = minutes.ToString("00")+":"+seconds.ToString("00");
-        return retValue;
+        return minutes.ToString("00")+":"+seconds.ToString("00");
     }
 
     /// <summary>

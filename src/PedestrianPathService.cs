@@ -319,9 +319,7 @@ public class PedestrianPathService : GameService
 			string prefabName = string.Empty;
 			for(int i=0;i<route.density;i++)
 			{
-				int modI;
-				modI = i%4;
-				switch(modI)
+				switch(i%4)
 				{
 					case 0: 
 						resource = resource00;

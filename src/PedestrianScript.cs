@@ -176,8 +176,7 @@ public class PedestrianScript : MonoBehaviour {
 	  }
 		// Sleeping
 		else if (state == PedestrianState.sleeping) {
-			float currentTime = Time.time;
-			float time = currentTime - startTime;
+			float time = Time.time - startTime;
 			
 			// Once the sleep ends, the action is cleared so the next frame draws a new one.
 			if (time >= secondsToSleep) {

@@ -361,26 +361,20 @@ public class StorageService : GameService
         float g = reader.ReadSingle();
         float b = reader.ReadSingle();
         float a = reader.ReadSingle();
-        Color value = new Color(r, g, b, a);
-
-        return value;
+        return new Color(r, g, b, a);
     }
     protected Vector2 ReadVector2()
     {
         float x = reader.ReadSingle();
         float y = reader.ReadSingle();
-        Vector2 value = new Vector2(x, y);
-
-        return value;
+        return new Vector2(x, y);
     }
     protected Vector3 ReadVector3()
     {
         float x = reader.ReadSingle();
         float y = reader.ReadSingle();
         float z = reader.ReadSingle();
-        Vector3 value = new Vector3(x, y, z);
-
-        return value;
+        return new Vector3(x, y, z);
     }
     protected Quaternion ReadQuaternion()
     {
@@ -388,9 +382,7 @@ public class StorageService : GameService
         float y = reader.ReadSingle();
         float z = reader.ReadSingle();
         float w = reader.ReadSingle();
-        Quaternion value = new Quaternion(x, y, z, w);
-
-        return value;
+        return new Quaternion(x, y, z, w);
     }
 
     // Generic methods to write
