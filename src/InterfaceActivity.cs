@@ -327,11 +327,11 @@ public class InterfaceActivity : GUIActivity
         float curSpeed = busService.CurrentVelocity;
         // Maps speed to a turn fraction: 0 km/h gives 0.12, 180 km/h gives 1.12; not clamped, so
         // higher speeds keep turning.
-        float clampedSpeed = curSpeed / velocimeterMaxSpeed + velocimeterSpeedOffset;
+        float turnFraction = curSpeed / velocimeterMaxSpeed + velocimeterSpeedOffset;
         Rect markRect = new Rect(xmargin, Screen.height - velocimeterMarkTexture.height - ymargin, velocimeterMarkTexture.width, velocimeterMarkTexture.height);
         // Fraction times 310 degrees: 0 km/h rotates 37.2 degrees, 90 km/h 192.2 degrees, about
         // the texture centre.
-        GUIUtility.RotateAroundPivot(clampedSpeed * 310f, new Vector2(markRect.x + markRect.width * 0.5f, markRect.y + markRect.height * 0.5f));
+        GUIUtility.RotateAroundPivot(turnFraction * 310f, new Vector2(markRect.x + markRect.width * 0.5f, markRect.y + markRect.height * 0.5f));
         GUI.DrawTexture(markRect, velocimeterMarkTexture);
         GUI.matrix = markMatrix;
         // Format "000" pads to three digits, e.g. 7 shows as "007".

@@ -313,11 +313,11 @@ public class NGUIService : GameService {
 		// pass.
 		int mask = 1 << NGUIMainRoot.layer;
 		
-		float focalLength = -1.0f;		
+		float baseDepth = -1.0f;		
 		Camera mUICamera = NGUITools.AddChild<Camera>(NGUIMainRoot);
-		// focalLength is -1, so the UI camera gets depth 0 and draws after cameras with lower
+		// baseDepth is -1, so the UI camera gets depth 0 and draws after cameras with lower
 		// depth.
-		mUICamera.depth = focalLength + 1;
+		mUICamera.depth = baseDepth + 1;
 		mUICamera.backgroundColor = Color.grey;
 		mUICamera.cullingMask = mask;	
 		mUICamera.orthographicSize = 1;

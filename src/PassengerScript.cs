@@ -132,17 +132,17 @@ public class PassengerScript : MonoBehaviour
 
     public float GoTo (Vector3 targetPosition, bool b2d)
     {
-        float num;
+        float sqrDistance;
         // With b2d the height is ignored in both the step and the returned distance.
-        Vector3 vector3 = this.currentPos;
+        Vector3 fromPosition = this.currentPos;
         if (b2d) {
-            vector3.y = 0f;
+            fromPosition.y = 0f;
             targetPosition.y = 0f;
         }
-        this.direction = targetPosition - vector3;
+        this.direction = targetPosition - fromPosition;
         // Distance is taken before normalizing, so the value returned is the squared distance
         // before this frame's move.
-        num = this.direction.sqrMagnitude;
+        sqrDistance = this.direction.sqrMagnitude;
         this.direction.Normalize();
         // Moves velocityFactor metres per second; a step can overshoot, but minDist is checked
         // every frame.
@@ -154,7 +154,7 @@ public class PassengerScript : MonoBehaviour
             this.myTransform.forward = this.direction;
             this.bSegmentBegan = false;
         }
-        return num;
+        return sqrDistance;
     }
 
     private void Awake()

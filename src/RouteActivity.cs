@@ -184,31 +184,31 @@ public class RouteActivity : Activity
     }
 
     /// <summary>
-    /// Chooses the nearest point of the current section that is still Started, or any stop, and
-    /// points the direction arrow at it; with none, the arrow is left unchanged.
+    /// Chooses the nearest point of the current section that is still Initialized, or any stop,
+    /// and points the direction arrow at it; with none, the arrow is left unchanged.
     /// </summary>
     private void GetNextAvaliableCheckPoint()
     {
-        BusPoint p1 = null;
+        BusPoint nearestPoint = null;
 
         if (currentSectionPoints != null)
         {
-            BusPoint lp2;
-            Transform p2;
+            BusPoint point;
+            Transform pointTransform;
             float sqrDist = float.PositiveInfinity;
             float newSqrDist = float.PositiveInfinity;
 
             foreach (int cspp in currentSectionPoints)
             {
-                lp2 = busLineService.GetPoint(cspp);
-                p2 = lp2.transform;
+                point = busLineService.GetPoint(cspp);
+                pointTransform = point.transform;
 
-                if (lp2.State == BusPoint.BusPointState.Initialized || lp2.IsStop)
+                if (point.State == BusPoint.BusPointState.Initialized || point.IsStop)
                 {
-                    newSqrDist = (p2.position - busTransform.position).sqrMagnitude;
+                    newSqrDist = (pointTransform.position - busTransform.position).sqrMagnitude;
                     if (newSqrDist < sqrDist)
                     {
-                        p1 = lp2;
+                        nearestPoint = point;
                         sqrDist = newSqrDist;
                     }
                 }
@@ -216,7 +216,7 @@ public class RouteActivity : Activity
         }
 
 
-        nextAvaliablePoint = p1;
+        nextAvaliablePoint = nearestPoint;
 
         // Accept point as new direction
         if (nextAvaliablePoint != null)

@@ -373,7 +373,7 @@ public class SimBus12 : Game
         }
         else
         {
-            float console_volume = Game.Blackboard.GetVariable<float>("fx_volume");
+            float effectsVolume = Game.Blackboard.GetVariable<float>("fx_volume");
 
             // Every AudioSource except the music source and those whose parent is tagged Player
             // gets the effects volume; a source at the hierarchy root has no parent and gets it too.
@@ -383,14 +383,14 @@ public class SimBus12 : Game
                 if (asInstances[i] != this.audioSourceGeneral
                     && (asInstances[i].transform.parent == null || asInstances[i].transform.parent.tag != "Player"))
                 {
-                    asInstances[i].volume = console_volume;
+                    asInstances[i].volume = effectsVolume;
                 }
             }
 
             // The bus's own effects volume is set separately through BusService.
             if (this.busService != null)
             {
-                this.busService.SetFXVolume(console_volume);
+                this.busService.SetFXVolume(effectsVolume);
             }
         }
 
@@ -400,7 +400,7 @@ public class SimBus12 : Game
         }
     }
 
-    public void FinalScoreCalculated(int currentScore, int currentStars, float aux)
+    public void FinalScoreCalculated(int currentScore, int currentStars, float totalTime)
     {
         if (this.profileService != null)
         {

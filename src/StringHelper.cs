@@ -22,9 +22,9 @@ public sealed class StringHelper
     /// </summary>
     public static bool FindStringInArray(string str, string[] strings)
     {
-        foreach (string deleg in strings)
+        foreach (string candidate in strings)
         {
-            if (deleg == str)
+            if (candidate == str)
             {
                 return true;
             }
