@@ -321,7 +321,7 @@ public class InterfaceActivity : GUIActivity
     private void DrawVelocimeter()
     {
         //Background
-        GUI.DrawTexture(new Rect(20f, Screen.height - velocimeterTexture.height - ymargin, velocimeterTexture.width, velocimeterTexture.height), velocimeterTexture);
+        GUI.DrawTexture(new Rect(xmargin, Screen.height - velocimeterTexture.height - ymargin, velocimeterTexture.width, velocimeterTexture.height), velocimeterTexture);
         //Needle
         Matrix4x4 markMatrix = GUI.matrix;
         float curSpeed = busService.CurrentVelocity;
@@ -343,8 +343,8 @@ public class InterfaceActivity : GUIActivity
         //Background
         GUI.DrawTexture(new Rect(Screen.width - missionTimeTexture.width - xmargin, xmargin, missionTimeTexture.width, missionTimeTexture.height), missionTimeTexture);
 
-        GUI.Label(new Rect(Screen.width - missionTimeTexture.width - 20f + 15f, 55f, 100f, 30f), Localization.instance.Get("ID_GAME_005"), textStyle);
-        GUI.Label(new Rect(Screen.width - missionTimeTexture.width - 20f + 25f, 95, 100f, 30f), SecondsToString(timeTotalSeconds), textStyle);
+        GUI.Label(new Rect(Screen.width - missionTimeTexture.width - xmargin + 15f, 55f, 100f, 30f), Localization.instance.Get("ID_GAME_005"), textStyle);
+        GUI.Label(new Rect(Screen.width - missionTimeTexture.width - xmargin + 25f, 95, 100f, 30f), SecondsToString(timeTotalSeconds), textStyle);
     }
 
     private void GUIenable(bool enable)
