@@ -1,5 +1,5 @@
-// Behaviour trees, locomotion and character animation (issue 11): objects made in the running
-// game, their trees given as text assets.
+// Behaviour trees, locomotion and character animation: objects made in the running game, their
+// trees given as text assets.
 using System.Globalization;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// City jobs of issue 8 (line start, route, passengers, score), reached from the start program on
+// City jobs (line start, route, passengers, score), reached from the start program on
 // tests/Scenes/City/Manhattan.xml, driven by typed commands, or by placing the bus and sending the
 // physics engine's trigger messages where a rule is checked.
 using System;

@@ -1,4 +1,4 @@
-// City jobs of issue 8 (driving monitoring, HUD, bus controls and cameras, in-game menu), reached
+// City jobs (driving monitoring, HUD, bus controls and cameras, in-game menu), reached
 // from the start program on tests/Scenes/City/Manhattan.xml, driven by typed commands, or by placing
 // the bus, setting its speed and sending trigger and collision messages where a rule is checked.
 using System;

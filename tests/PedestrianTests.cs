@@ -1,4 +1,4 @@
-// Pedestrian jobs (issue 9) in the streets scene (Scenes/Traffic): a 3-point open path beside the
+// Pedestrian jobs in the streets scene (Scenes/Traffic): a 3-point open path beside the
 // bus's start (Sidewalk, points 2 m apart, walks of 4 m, rests of 3 s) and a closed one far away.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Traffic jobs (issue 10) in the streets scene (Scenes/Traffic), started by SimBus12 in the city.
+// Traffic jobs in the streets scene (Scenes/Traffic), started by SimBus12 in the city.
 using System.Linq;
 using UnityEngine;
 using Xunit;
